@@ -259,7 +259,7 @@ public sealed class DatabaseObjectRepository
         // even if every query above failed. The privilege is listed only when it differs from
         // Normal.
         AddProperty("Sessão", "Banco", session.Current.DataSourceDisplay);
-        if (session.Current.Privilege != OracleSessionPrivilege.Normal)
+        if (session.Current.Privilege != DbaPrivilege.Normal)
         {
             AddProperty("Sessão", "Privilégio", ConnectionInfo.PrivilegeName(session.Current.Privilege));
         }

@@ -56,14 +56,14 @@ internal static partial class OracleExtensions
 
     public static string Quote(string owner, string name) => Quote(owner) + "." + Quote(name);
 
-    public static string QuoteIfNeeded(string identifier)
+    public static string QuoteIfNeeded(this string identifier)
     {
         // Names matching the uppercase unquoted pattern stay bare (EMP). Anything else, such as
         // emp or MY-TABLE, is quoted.
         return !OracleExtensions.SimpleIdentifierPattern().IsMatch(identifier) ? Quote(identifier) : identifier;
     }
 
-    public static string QuoteIfNeeded(string owner, string name) => QuoteIfNeeded(owner) + "." + QuoteIfNeeded(name);
+    public static string QuoteIfNeeded(this string owner, string name) => QuoteIfNeeded(owner) + "." + QuoteIfNeeded(name);
 
     [GeneratedRegex("^[A-Z][A-Z0-9_$#]*$")]
     private static partial Regex SimpleIdentifierPattern();

@@ -10,7 +10,7 @@ namespace OracleTools2026.Models;
 /// <param name="Error">Error message.</param>
 public sealed record DatabaseLinkTestResult(
     DatabaseLink Link,
-    string Error)
+    string? Error = null)
 {
     /// <summary>
     /// Only null counts as success; even an empty message means failure.

@@ -42,7 +42,7 @@ public sealed record UserDetails(
 public sealed record UserScriptResult(
     string UserName,
     string Script,
-    string? Error)
+    string? Error = null)
 {
     /// <summary>
     /// A blank script counts as failure even when Error is null.
@@ -70,3 +70,10 @@ public sealed record UserSearchCriteria(
     string Profile,
     string Name,
     string CustomFilter);
+
+public sealed record SessionKillResult(
+    DatabaseSession Session,
+    string? Error = null)
+{
+    public bool Succeeded => Error is null;
+}

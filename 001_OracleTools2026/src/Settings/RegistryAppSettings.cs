@@ -40,10 +40,10 @@ public sealed class RegistryAppSettings : IAppSettings
         get => GetValue(SettingNames.UserSearchFilter);
         set => SetValue(SettingNames.UserSearchFilter, value);
     }
-    public string? GetValue(string name)
+    public string GetValue(string name)
     {
         using var key = Registry.CurrentUser.OpenSubKey(RegistryPath);
-        return key?.GetValue(name)?.ToString();
+        return key?.GetValue(name)?.ToString() ?? "";
     }
 
     public void SetValue(string name, string value)
