@@ -8,6 +8,7 @@
  */
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using OracleTools2026.Data;
 using OracleTools2026.Models;
 using OracleTools2026.Presentation;
 

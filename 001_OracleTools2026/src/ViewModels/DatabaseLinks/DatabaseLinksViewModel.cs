@@ -81,7 +81,7 @@ public sealed partial class DatabaseLinksViewModel : ToolViewModelBase
     {
         IReadOnlyList<DatabaseLink> links = [];
         var completed = await RunAsync("Listando DBLINKs", async (_, ct) =>
-            links = await Task.Run(() => _repository.GetLinksAsync(ct), ct), cancellable: true);
+            links = await Task.Run(() => _repository.GetLinksAsync(ct), ct));
         if (!completed)
         {
             return;
@@ -118,7 +118,7 @@ public sealed partial class DatabaseLinksViewModel : ToolViewModelBase
         IReadOnlyList<DatabaseLinkTestResult> results = [];
         var links = itemsByLink.Keys.ToList();
         var completed = await RunAsync("Testando DBLINKs", async (progress, ct) =>
-            results = await Task.Run(() => _repository.TestAsync(links, progress, testedLink, ct), ct), cancellable: true);
+            results = await Task.Run(() => _repository.TestAsync(links, progress, testedLink, ct), ct));
         foreach (var item in items)
         {
             item.ClearPending();

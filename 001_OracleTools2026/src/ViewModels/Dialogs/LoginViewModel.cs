@@ -277,7 +277,7 @@ public sealed partial class LoginViewModel : ObservableObject
         var (user, embedded) = ConnectionInfo.SplitUser(User);
         // A privilege typed into the user field overrides the combo; only when none is typed does
         // the combo value apply.
-        var privilege = embedded != DbaPrivilege.None ? embedded : (DbaPrivilege)PrivilegeIndex;
+        var privilege = embedded != DbaPrivilege.Normal ? embedded : (DbaPrivilege)PrivilegeIndex;
 
         var connection = new ConnectionInfo(user, Password, CurrentDataSource(), privilege);
         if (!connection.IsComplete)

@@ -28,7 +28,7 @@ public sealed partial class LockMonitorViewModel : ToolViewModelBase
     /// </summary>
     private int _activeScriptIndex = -1;
 
-    public ItemList<QueryRow> Rows { get; } = [];
+    public ItemList<QueryRow> Rows { get; } = new();
     [ObservableProperty] public partial IReadOnlyList<string> Columns { get; private set; }
     [ObservableProperty] public partial double IntervalSeconds { get; set; }
     [ObservableProperty] public partial bool NotifyWhenFound { get; set; }

@@ -62,7 +62,7 @@ public sealed partial class SettingsViewModel : ObservableObject
             // A flag gets its state from GetFlag rather than from the string value read above.
             SettingItem item = SettingNames.IsFlag(name)
                 ? SettingItem.CreateFlag(name, friendly, _settings.GetFlag(name))
-                : new SettingItem(name, friendly, value, isReadOnly: ReadOnlySettings.Contains(name), isSpecial: false);
+                : new SettingItem(name, friendly, value, isReadOnly: ReadOnlySettings.Contains(name));
             item.PropertyChanged += Item_PropertyChanged;
             Items.Add(item);
         }
