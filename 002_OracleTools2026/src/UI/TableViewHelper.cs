@@ -10,6 +10,7 @@ using System.Linq;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using OracleTools2026.Formatting;
+using OracleTools2026.Presentation;
 using OracleTools2026.ViewModels;
 using WinUI.TableView;
 
@@ -21,7 +22,7 @@ namespace OracleTools2026.UI;
 /// </summary>
 public static class TableViewHelper
 {
-    public static void Attach<T>(TableView table, ItemList<T> list) where T : class
+    public static void Attach<T>(this TableView table, ItemList<T> list) where T : class
     {
         // Selected is replaced with a new list on every change; selected items not of type T are
         // dropped.
@@ -35,9 +36,9 @@ public static class TableViewHelper
     }
 
     /// <summary>Copies the selected rows as tab-separated text with one header line.</summary>
-    public static void CopySelected(TableView table) => CopyRows(table, table.SelectedItems.Cast<object>());
+    public static void CopySelected(this TableView table) => CopyRows(table, table.SelectedItems.Cast<object>());
 
-    public static void CopyAll(TableView table) => CopyRows(table, table.Items.Cast<object>());
+    public static void CopyAll(this TableView table) => CopyRows(table, table.Items.Cast<object>());
 
     public static void CopyRows(TableView table, IEnumerable<object> items)
     {

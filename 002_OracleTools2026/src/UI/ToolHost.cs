@@ -35,7 +35,7 @@ public sealed class ToolHost(Microsoft.UI.Xaml.Window window) : IToolHost
         return await DialogService.ShowAsync(Window, dialog) == ContentDialogResult.Primary;  // Connect
     }
 
-    public async Task<DirectoryConnection?> ShowDirectoryLoginAsync(DirectoryConnection current)
+    public async Task<DirectoryConnection?> ShowDirectoryLoginAsync(DirectoryConnection? current)
     {
         var dialog = new DirectoryLoginDialog(current);
         // The connection is read from the dialog's view model only after a Primary close; any

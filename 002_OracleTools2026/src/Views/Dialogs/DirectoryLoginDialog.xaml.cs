@@ -20,7 +20,7 @@ public sealed partial class DirectoryLoginDialog : ContentDialog
 	/// </summary>
 	private SavedDirectoryConnection? _pendingRemoval;
 
-	public DirectoryLoginDialog(DirectoryConnection current)
+	public DirectoryLoginDialog(DirectoryConnection? current)
 	{
 		ViewModel = App.GetService<DirectoryLoginViewModel>();
 		ViewModel.Initialize(current);

@@ -12,6 +12,7 @@ using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Input;
 using OracleTools2026.UI;
+using OracleTools2026.ViewModels;
 using OracleTools2026.ViewModels.ExtractUser;
 using WinUI.TableView;
 using Windows.System;

@@ -1,0 +1,39 @@
+/*
+ * A window of its own for one tool, opened from the command line or from the main window's menu.
+ * It shows the tool's page with the argument it was opened with, and can show a message once its
+ * content is on screen.
+ */
+using System.Threading.Tasks;
+using Microsoft.UI.Xaml;
+using OracleTools2026.Models;
+using OracleTools2026.UI;
+
+namespace OracleTools2026.Views;
+
+public sealed partial class ToolWindow
+{
+    public ToolWindow(ToolDefinition tool, string? argument)
+    {
+        InitializeComponent();
+        Tool = tool;
+        Title = tool.Title;
+        AppTitleBar.Title = tool.Title;
+        WindowSetup.Apply(this, AppTitleBar, 1200, 760, 800, 500);
+        ContentFrame.Navigate(tool.PageType, argument);
+    }
+
+    public ToolDefinition Tool { get; }
+
+    /// <summary>Shows the message once the window's content has loaded, since a dialog needs its XamlRoot.</summary>
+    public async Task ShowMessageWhenReadyAsync(string title, string message)
+    {
+        if (Content is FrameworkElement { IsLoaded: false } root)
+        {
+            var loaded = new TaskCompletionSource();
+            root.Loaded += (_, _) => loaded.TrySetResult();
+            await loaded.Task;
+        }
+
+        await DialogService.ShowMessageAsync(this, title, message);
+    }
+}
