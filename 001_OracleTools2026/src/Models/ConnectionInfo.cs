@@ -1,6 +1,6 @@
 /*
- * Holds the choices for how the target database is addressed, and the health states reported for
- * scheduler jobs.
+ * Holds the choices for how the target database is addressed, the health states reported for
+ * scheduler jobs, and the login data of a session with the texts and connection string built from it.
  */
 using System.Text.RegularExpressions;
 using Oracle.ManagedDataAccess.Client;
