@@ -80,7 +80,7 @@ public sealed class ActiveDirectoryService
 
     private static DirectoryUser ToUser(SearchResultEntry entry)
     {
-        var flags = long.TryParse(Value(entry, "userAccountControl"), out var control) ? control : 0;
+        var flags = Number(entry, "userAccountControl") ?? 0;
         var passwordLastSet = Number(entry, "pwdLastSet");
         return new DirectoryUser(
             Value(entry, "sAMAccountName"),
