@@ -71,6 +71,11 @@ public class DirectoryTests(LdapServerFixture server)
         Assert.True(report.IndexOf("ana.souza") < report.IndexOf("bruno.lima") && report.IndexOf("bruno.lima") < report.IndexOf("carla.dias"));
         Assert.Equal(0, host.LoginRequests);
 
+        details.LocatePattern = "an**za";
+        await details.LocateUserCommand.ExecuteAsync(null);
+        Assert.Contains("ana.souza - ANA SOUZA", details.LocateReport);
+        Assert.DoesNotContain("bruno.lima", details.LocateReport);
+
         details.LocatePattern = "zzz";
         await details.LocateUserCommand.ExecuteAsync(null);
         Assert.Contains("Nenhum resultado encontrado no AD para zzz", details.LocateReport);

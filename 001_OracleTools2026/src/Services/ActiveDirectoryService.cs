@@ -5,6 +5,7 @@
  */
 using System.DirectoryServices.Protocols;
 using System.Net;
+using System.Text.RegularExpressions;
 using OracleTools2026.Models;
 using DirectoryConnection = OracleTools2026.Models.DirectoryConnection;
 
@@ -27,15 +28,16 @@ public sealed class ActiveDirectoryService
     }
 
     /// <summary>
-    /// User accounts, computers left out, whose login or display name contains the pattern,
-    /// ordered by login.
+    /// User accounts, computers left out, whose login or display name contains the pattern ('*' a
+    /// wildcard), ordered by login.
     /// </summary>
     public IReadOnlyList<DirectoryUser> FindUsers(DirectoryConnection connection, string pattern, CancellationToken cancellationToken)
     {
         using var ldap = Connect(connection);
         cancellationToken.ThrowIfCancellationRequested();
-        var text = Escape(pattern.Trim());
-        var filter = $"(&(objectClass=user)(!(objectClass=computer))(|(sAMAccountName=*{text}*)(displayName=*{text}*)))";
+        // A '*' in the pattern stays a wildcard; repeated ones are collapsed, which LDAP requires.
+        var text = Regex.Replace($"*{string.Join('*', pattern.Trim().Split('*').Select(Escape))}*", @"\*{2,}", "*");
+        var filter = $"(&(objectClass=user)(!(objectClass=computer))(|(sAMAccountName={text})(displayName={text})))";
         var response = (SearchResponse)ldap.SendRequest(
             new SearchRequest(GetSearchBase(ldap), filter, SearchScope.Subtree, UserAttributes));
 

@@ -1,7 +1,8 @@
 /*
  * Delivers extracted DDL and user scripts: one file each in a folder, one combined text, or a file
- * in the program's temp folder opened with the program the system associates with it.
+ * in the program's temp folder opened with the program the system associates with it, else Notepad.
  */
+using System.ComponentModel;
 using System.Diagnostics;
 using OracleTools2026.Models;
 
@@ -11,6 +12,9 @@ public sealed class DdlOutputService
 {
     /// <summary>Subfolder of the output folder that receives the user scripts.</summary>
     private const string UserScriptsFolder = "USUARIOS";
+
+    /// <summary>Windows' errors for an extension with no program associated (ERROR_NO_ASSOCIATION, CO_E_APPNOTFOUND).</summary>
+    private const int NoAssociation = 1155, ApplicationNotFound = unchecked((int)0x800401F5);
 
     public async Task SaveToFolderAsync(string folder, IReadOnlyList<DdlExtractionResult> results)
     {
@@ -41,7 +45,14 @@ public sealed class DdlOutputService
         var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "OracleTools2026")).FullName;
         var path = Path.Combine(folder, fileName);
         await File.WriteAllTextAsync(path, text, cancellationToken);
-        ShellOpen(path);
+        try
+        {
+            ShellOpen(path);
+        }
+        catch (Win32Exception ex) when (ex.NativeErrorCode is NoAssociation or ApplicationNotFound)
+        {
+            Process.Start("notepad.exe", [path])?.Dispose();
+        }
     }
 
     /// <summary>Opens the folder in the system's file manager.</summary>

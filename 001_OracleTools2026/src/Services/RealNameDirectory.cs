@@ -17,11 +17,14 @@ public sealed class RealNameDirectory(ActiveDirectoryService directory, ISavedDi
 
     /// <summary>
     /// Maps each login, as given, to its display name; logins the directory doesn't know are left out.
-    /// Uses the first saved directory connection, else the current domain with the Windows account.
+    /// Uses the first saved directory connection, else the current domain with the Windows account;
+    /// a saved connection without its password keeps its domain and port with the Windows account.
     /// </summary>
     public Task<IReadOnlyDictionary<string, string>> ResolveAsync(IEnumerable<string> logins, CancellationToken cancellationToken)
     {
-        var connection = savedConnections.GetAll().FirstOrDefault()?.Connection ?? new DirectoryConnection("", "", "", "");
+        var saved = savedConnections.GetAll().FirstOrDefault();
+        var connection = saved is null ? new DirectoryConnection("", "", "", "")
+            : saved.HasPassword ? saved.Connection : saved.Connection with { User = "", Password = "" };
         var names = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         foreach (var login in logins.Where(l => !string.IsNullOrWhiteSpace(l)).Distinct(StringComparer.OrdinalIgnoreCase))
         {
