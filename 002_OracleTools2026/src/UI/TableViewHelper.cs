@@ -24,6 +24,8 @@ public static class TableViewHelper
 {
     public static void Attach<T>(this TableView table, ItemList<T> list) where T : class
     {
+        // A click selects the whole row; the default CellOrRow selects a cell and leaves SelectedItems empty.
+        table.SelectionUnit = TableViewSelectionUnit.Row;
         // Selected is replaced with a new list on every change; selected items not of type T are
         // dropped.
         table.SelectionChanged += (_, _) => list.Selected = table.SelectedItems.OfType<T>().ToList();
