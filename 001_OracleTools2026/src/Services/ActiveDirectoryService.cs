@@ -5,7 +5,6 @@
  */
 using System.DirectoryServices.Protocols;
 using System.Net;
-using System.Text.RegularExpressions;
 using OracleTools2026.Models;
 using DirectoryConnection = OracleTools2026.Models.DirectoryConnection;
 
@@ -35,8 +34,8 @@ public sealed class ActiveDirectoryService
     {
         using var ldap = Connect(connection);
         cancellationToken.ThrowIfCancellationRequested();
-        // A '*' in the pattern stays a wildcard; repeated ones are collapsed, which LDAP requires.
-        var text = Regex.Replace($"*{string.Join('*', pattern.Trim().Split('*').Select(Escape))}*", @"\*{2,}", "*");
+        // A '*' in the pattern stays a wildcard; empty parts are dropped, since LDAP refuses "**".
+        var text = "*" + string.Concat(pattern.Trim().Split('*', StringSplitOptions.RemoveEmptyEntries).Select(part => Escape(part) + "*"));
         var filter = $"(&(objectClass=user)(!(objectClass=computer))(|(sAMAccountName={text})(displayName={text})))";
         var response = (SearchResponse)ldap.SendRequest(
             new SearchRequest(GetSearchBase(ldap), filter, SearchScope.Subtree, UserAttributes));
