@@ -65,8 +65,16 @@ public class DataTests
     [InlineData("  update t set a = 1;;  \n\n", "update t set a = 1")]
     [InlineData("BEGIN\n  NULL;\nEND;\n/", "BEGIN\n  NULL;\nEND;")]
     [InlineData("declare x number; begin null; end;", "declare x number; begin null; end;")]
+    [InlineData("create or replace package body p is\nend p;\n/\n", "create or replace package body p is\nend p;")]
     public void ScriptRunner_normalizes_the_statement_tail(string sql, string expected)
     {
         Assert.Equal(expected, ScriptRunner.NormalizeStatement(sql));
+    }
+
+    [Fact]
+    public void QuoteIfNeeded_quotes_reserved_words_and_names_outside_the_plain_pattern()
+    {
+        Assert.Equal("HR.EMP", "HR".QuoteIfNeeded("EMP"));
+        Assert.Equal("\"DATE\", \"Level\"", "DATE".QuoteIfNeeded() + ", " + "Level".QuoteIfNeeded());
     }
 }

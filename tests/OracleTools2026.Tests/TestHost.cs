@@ -10,6 +10,8 @@ namespace OracleTools2026.Tests;
 internal sealed class TestHost : IToolHost, IClipboardService, IToolNavigator
 {
     public bool LoginAnswer { get; set; }
+    /// <summary>When set, the login dialog stays open until this task ends, and answers its result.</summary>
+    public Task<bool>? PendingLogin { get; set; }
     public int LoginRequests { get; private set; }
     public DirectoryConnection? DirectoryAnswer { get; set; }
     public string Clipboard { get; private set; } = "";
@@ -20,7 +22,7 @@ internal sealed class TestHost : IToolHost, IClipboardService, IToolNavigator
     public Task<bool> ShowLoginAsync()
     {
         LoginRequests++;
-        return Task.FromResult(LoginAnswer);
+        return PendingLogin ?? Task.FromResult(LoginAnswer);
     }
 
     public Task<DirectoryConnection?> ShowDirectoryLoginAsync(DirectoryConnection? current) => Task.FromResult(DirectoryAnswer);

@@ -231,6 +231,18 @@ public class ViewModelTests
         await monitor.ActivateAsync();
         Assert.True(monitor.StartScript1Command.CanExecute(null) && monitor.StartScript2Command.CanExecute(null));
         Assert.False(monitor.IsNoticeOpen);
+
+        // A start still waiting at the login when the tool is left never begins its loop.
+        var login = new TaskCompletionSource<bool>();
+        host.PendingLogin = login.Task;
+        var start = monitor.StartScript1Command.ExecuteAsync(null);
+        monitor.Deactivate();
+        login.SetResult(true);
+        await Task.WhenAny(start, Task.Delay(2000));
+        var finished = start.IsCompleted;
+        monitor.Deactivate();
+        Assert.True(finished);
+        Assert.False(monitor.IsMonitoring);
     }
 
     [Fact]

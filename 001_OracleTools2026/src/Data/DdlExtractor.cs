@@ -70,17 +70,17 @@ public sealed partial class DdlExtractor
     private async Task<DdlExtractionResult> ExtractAsync(OracleConnection connection, string qualifiedName,
         DdlExtractionOptions options, CancellationToken cancellationToken)
     {
-        // Quotes are stripped before splitting, so "\"hr\".\"emp_pkg\"" becomes HR.EMP_PKG after
-        // upper-casing. One part, or three parts such as a database link name, fails the length
-        // check.
+        // Quotes are stripped before splitting, and the case is kept as given, so "\"HR\".\"EMP_PKG\""
+        // becomes HR.EMP_PKG and a Java source HR.com/acme/Util is looked up as it is stored. One
+        // part, or three parts such as a database link name, fails the length check.
         var parts = qualifiedName.Replace("\"", "").Split('.', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
         if (parts.Length != 2)
         {
             return DdlExtractionResult.Failure(qualifiedName, $"Nome de objeto inválido: {qualifiedName}", "");
         }
 
-        var owner = parts[0].ToUpperInvariant();
-        var name = parts[1].ToUpperInvariant();
+        var owner = parts[0];
+        var name = parts[1];
         var normalizedName = $"{owner}.{name}";
 
         try
@@ -157,14 +157,16 @@ public sealed partial class DdlExtractor
     /// <summary>
     /// The aggregates always return exactly one row, all null when nothing matches, hence the null
     /// check on the type column. A package's spec and body share a name, so MIN picks "PACKAGE"
-    /// over "PACKAGE BODY". MAX gives the latest DDL time of either part. MIN(STATUS) reports
-    /// "INVALID" if any part is invalid, because it sorts before "VALID".
+    /// over "PACKAGE BODY"; a Java class is only taken when no other type shares its name, so a
+    /// Java source wins over its compiled class. MAX gives the latest DDL time of either part.
+    /// MIN(STATUS) reports "INVALID" if any part is invalid, because it sorts before "VALID".
     /// </summary>
     private static async Task<ObjectInfo?> GetObjectInfoAsync(OracleConnection connection, string owner, string name,
         CancellationToken cancellationToken)
     {
         var command = connection.CreateTextCommand(
-            "SELECT MIN(OBJECT_TYPE), MIN(CREATED), MAX(LAST_DDL_TIME), MIN(STATUS)\n" +
+            "SELECT MIN(OBJECT_TYPE) KEEP (DENSE_RANK FIRST ORDER BY CASE OBJECT_TYPE WHEN 'JAVA CLASS' THEN 1 ELSE 0 END),\n" +
+            "       MIN(CREATED), MAX(LAST_DDL_TIME), MIN(STATUS)\n" +
             "FROM ALL_OBJECTS\n" +
             "WHERE OWNER = :owner\n" +
             "  AND OBJECT_NAME = :objectName\n" +
@@ -285,7 +287,7 @@ public sealed partial class DdlExtractor
                 source.Append("CREATE OR REPLACE ");
                 if (sourceType == "JAVA SOURCE")
                 {
-                    source.Append($"AND COMPILE JAVA SOURCE NAMED {owner}.{name} AS\n");
+                    source.Append($"AND COMPILE JAVA SOURCE NAMED {owner.QuoteIfNeeded(name)} AS\n");
                 }
                 else
                 {
@@ -323,14 +325,15 @@ public sealed partial class DdlExtractor
     /// Example: owner HR, name FOO and line "procedure  \"foo\"  (p in number)". Trim, upper-case
     /// and quote removal give "PROCEDURE  FOO  (P IN NUMBER)". FOO is then qualified as HR.FOO, and
     /// space runs collapse to give "PROCEDURE HR.FOO (P IN NUMBER)". Qualification is skipped when
-    /// "HR." already appears, and every whole-word FOO on the line is replaced.
+    /// "HR." already appears, and every whole-word FOO on the line is replaced. A mixed-case name
+    /// such as Foo matches in any case and is written quoted, as HR."Foo".
     /// </summary>
     private static string NormalizeFirstLine(string line, string owner, string name)
     {
         line = line.Trim().ToUpperInvariant().Replace("\"", "");
         if (!line.Contains($"{owner}.", StringComparison.Ordinal))
         {
-            line = Regex.Replace(line, $@"\b{Regex.Escape(name)}\b", $"{owner}.{name}");
+            line = Regex.Replace(line, $@"\b{Regex.Escape(name)}\b", owner.QuoteIfNeeded(name), RegexOptions.IgnoreCase);
         }
 
         return MultipleSpacesRegex().Replace(line, " ");
@@ -427,8 +430,8 @@ public sealed partial class DdlExtractor
 
         var text = viewReader.GetStringOrEmpty(0).TrimEnd();
         return new StringBuilder()
-            .Append($"CREATE OR REPLACE VIEW {owner}.{name}\n(\n")
-            .Append(string.Join(",\n", columns.Select(c => "   " + c)))
+            .Append($"CREATE OR REPLACE VIEW {owner.QuoteIfNeeded(name)}\n(\n")
+            .Append(string.Join(",\n", columns.Select(c => "   " + c.QuoteIfNeeded())))
             .Append("\n)\nAS\n")
             .Append(text)
             .Append("\n/\n\n")
@@ -461,7 +464,7 @@ public sealed partial class DdlExtractor
         // START WITH takes LAST_NUMBER, so a recreated sequence begins at the value the dictionary
         // reports, not at its original start.
         return new StringBuilder()
-            .Append($"CREATE SEQUENCE {owner}.{name}\n")
+            .Append($"CREATE SEQUENCE {owner.QuoteIfNeeded(name)}\n")
             .Append($"  START WITH {reader.GetNumberText(0)}\n")
             .Append($"  INCREMENT BY {reader.GetNumberText(1)}\n")
             .Append($"  MAXVALUE {reader.GetNumberText(2)}\n")
@@ -552,8 +555,8 @@ public sealed partial class DdlExtractor
             var synonymOwner = reader.GetString(0);
             var synonymName = reader.GetString(1);
             synonyms.Append(synonymOwner == "PUBLIC"
-                ? $"CREATE OR REPLACE PUBLIC SYNONYM {synonymName} FOR {owner}.{name}\n/\n\n"
-                : $"CREATE OR REPLACE SYNONYM {synonymOwner}.{synonymName} FOR {owner}.{name}\n/\n\n");
+                ? $"CREATE OR REPLACE PUBLIC SYNONYM {synonymName} FOR {owner.QuoteIfNeeded(name)}\n/\n\n"
+                : $"CREATE OR REPLACE SYNONYM {synonymOwner}.{synonymName} FOR {owner.QuoteIfNeeded(name)}\n/\n\n");
         }
 
         return synonyms.ToString();
@@ -588,7 +591,7 @@ public sealed partial class DdlExtractor
             {
                 var list = string.Join(", ", optionGroup.Select(p => p.Privilege).Distinct());
                 var suffix = optionGroup.Key ? " WITH GRANT OPTION" : "";
-                grants.Append($"GRANT {list} ON {owner}.{name} TO {granteeGroup.Key}{suffix}\n/\n\n");
+                grants.Append($"GRANT {list} ON {owner.QuoteIfNeeded(name)} TO {granteeGroup.Key}{suffix}\n/\n\n");
             }
         }
 

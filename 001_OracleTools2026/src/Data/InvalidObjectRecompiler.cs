@@ -231,7 +231,7 @@ public sealed class InvalidObjectRecompiler(IOracleSession session)
         // DISTINCT collapses duplicate join rows for the same synonym, because the join matches
         // only on owner and name.
         command = connection.CreateTextCommand(
-            "SELECT DISTINCT O.OWNER, O.OBJECT_NAME, S.TABLE_OWNER, S.TABLE_NAME\r\nFROM ALL_OBJECTS O\r\n    INNER JOIN ALL_SYNONYMS S\r\n    ON O.OWNER = S.OWNER\r\n    AND O.OBJECT_NAME = S.SYNONYM_NAME\r\nWHERE O.OBJECT_TYPE = 'SYNONYM'\r\n  AND O.STATUS <> 'VALID'\r\nORDER BY O.OBJECT_NAME");
+            "SELECT DISTINCT O.OWNER, O.OBJECT_NAME, S.TABLE_OWNER, S.TABLE_NAME, S.DB_LINK\r\nFROM ALL_OBJECTS O\r\n    INNER JOIN ALL_SYNONYMS S\r\n    ON O.OWNER = S.OWNER\r\n    AND O.OBJECT_NAME = S.SYNONYM_NAME\r\nWHERE O.OBJECT_TYPE = 'SYNONYM'\r\n  AND O.STATUS <> 'VALID'\r\nORDER BY O.OBJECT_NAME");
         try
         {
             OracleDataReader reader = await command.ExecuteReaderAsync(cancellationToken);
@@ -242,8 +242,12 @@ public sealed class InvalidObjectRecompiler(IOracleSession session)
                     string owner = reader.GetString(0);
                     string name = reader.GetString(1);
                     // The target owner and table name are read through GetStringOrEmpty because
-                    // those columns can be NULL.
-                    string fullName = OracleExtensions.Quote(OracleExtensions.GetStringOrEmpty(reader, 2), OracleExtensions.GetStringOrEmpty(reader, 3));
+                    // those columns can be NULL. A NULL owner, as for a remote object named
+                    // without one, is left out, and a database link follows the name after "@".
+                    string targetOwner = OracleExtensions.GetStringOrEmpty(reader, 2);
+                    string fullName = (targetOwner.Length > 0 ? OracleExtensions.Quote(targetOwner) + "." : "")
+                        + OracleExtensions.Quote(OracleExtensions.GetStringOrEmpty(reader, 3))
+                        + (reader.IsDBNull(4) ? "" : "@" + reader.GetString(4));
                     // Public synonyms are recreated with CREATE OR REPLACE pointing at their
                     // recorded target, while private ones are recompiled with ALTER SYNONYM.
                     statements.Add(

@@ -59,9 +59,27 @@ internal static partial class OracleExtensions
     public static string QuoteIfNeeded(this string identifier)
     {
         // Names matching the uppercase unquoted pattern stay bare (EMP). Anything else, such as
-        // emp or MY-TABLE, is quoted.
-        return !OracleExtensions.SimpleIdentifierPattern().IsMatch(identifier) ? Quote(identifier) : identifier;
+        // emp, MY-TABLE or a reserved word like DATE, is quoted.
+        return !OracleExtensions.SimpleIdentifierPattern().IsMatch(identifier) || ReservedWords.Contains(identifier)
+            ? Quote(identifier) : identifier;
     }
+
+    /// <summary>
+    /// Oracle's SQL reserved words, which can name an object or column only when quoted.
+    /// </summary>
+    private static readonly HashSet<string> ReservedWords =
+    [
+        "ACCESS", "ADD", "ALL", "ALTER", "AND", "ANY", "AS", "ASC", "AUDIT", "BETWEEN", "BY", "CHAR", "CHECK",
+        "CLUSTER", "COLUMN", "COMMENT", "COMPRESS", "CONNECT", "CREATE", "CURRENT", "DATE", "DECIMAL", "DEFAULT",
+        "DELETE", "DESC", "DISTINCT", "DROP", "ELSE", "EXCLUSIVE", "EXISTS", "FILE", "FLOAT", "FOR", "FROM", "GRANT",
+        "GROUP", "HAVING", "IDENTIFIED", "IMMEDIATE", "IN", "INCREMENT", "INDEX", "INITIAL", "INSERT", "INTEGER",
+        "INTERSECT", "INTO", "IS", "LEVEL", "LIKE", "LOCK", "LONG", "MAXEXTENTS", "MINUS", "MLSLABEL", "MODE",
+        "MODIFY", "NOAUDIT", "NOCOMPRESS", "NOT", "NOWAIT", "NULL", "NUMBER", "OF", "OFFLINE", "ON", "ONLINE",
+        "OPTION", "OR", "ORDER", "PCTFREE", "PRIOR", "PRIVILEGES", "PUBLIC", "RAW", "RENAME", "RESOURCE", "REVOKE",
+        "ROW", "ROWID", "ROWNUM", "ROWS", "SELECT", "SESSION", "SET", "SHARE", "SIZE", "SMALLINT", "START",
+        "SUCCESSFUL", "SYNONYM", "SYSDATE", "TABLE", "THEN", "TO", "TRIGGER", "UID", "UNION", "UNIQUE", "UPDATE",
+        "USER", "VALIDATE", "VALUES", "VARCHAR", "VARCHAR2", "VIEW", "WHENEVER", "WHERE", "WITH",
+    ];
 
     public static string QuoteIfNeeded(this string owner, string name) => QuoteIfNeeded(owner) + "." + QuoteIfNeeded(name);
 

@@ -4,6 +4,7 @@
  * plain statements, trailing semicolons. ReadValue turns NULL into null and falls back to
  * provider-specific values when a column cannot convert to a .NET type.
  */
+using System.Text.RegularExpressions;
 using OracleTools2026.Models;
 using OracleTools2026.Settings;
 using Oracle.ManagedDataAccess.Client;
@@ -83,10 +84,13 @@ public sealed class ScriptRunner(IOracleSession session)
         }
 
         string str = string.Join("\n", lines).Trim();
-        // Blocks starting with BEGIN or DECLARE keep their final semicolon, since END; is part of
-        // the block. Other statements lose every trailing semicolon.
+        // Blocks starting with BEGIN or DECLARE, and the CREATE of a procedure, function, trigger,
+        // package or type body, keep their final semicolon, since END; is part of the PL/SQL.
+        // Other statements lose every trailing semicolon.
         if (!(str.StartsWith("BEGIN", StringComparison.OrdinalIgnoreCase) ||
-              str.StartsWith("DECLARE", StringComparison.OrdinalIgnoreCase)))
+              str.StartsWith("DECLARE", StringComparison.OrdinalIgnoreCase) ||
+              Regex.IsMatch(str, @"^CREATE\s+(OR\s+REPLACE\s+)?((NON)?EDITIONABLE\s+)?(PROCEDURE|FUNCTION|TRIGGER|PACKAGE|TYPE\s+BODY)\b",
+                  RegexOptions.IgnoreCase)))
             return str.TrimEnd(';').TrimEnd();
         return str;
     }

@@ -27,6 +27,11 @@ public sealed partial class LockMonitorViewModel : ToolViewModelBase
     /// Zero-based, and -1 until the first start; MonitorStateText shows it plus one.
     /// </summary>
     private int _activeScriptIndex = -1;
+    /// <summary>
+    /// Counts the stops. A start that is still waiting for the login or its script when another
+    /// start, Stop or deactivation comes sees the count change and never begins its loop.
+    /// </summary>
+    private int _stopCount;
 
     public ItemList<QueryRow> Rows { get; } = new();
     [ObservableProperty] public partial IReadOnlyList<string> Columns { get; private set; }
@@ -127,6 +132,7 @@ public sealed partial class LockMonitorViewModel : ToolViewModelBase
     {
         // Stopping first keeps a single loop polling at a time.
         StopMonitoring();
+        int stopCount = _stopCount;
         if (!await EnsureConnectedAsync())
         {
             return;
@@ -147,6 +153,11 @@ public sealed partial class LockMonitorViewModel : ToolViewModelBase
         {
             ShowError("Script " + LockScriptStore.FileNames[scriptIndex] + " não encontrado ou vazio.");
             UpdateScriptAvailability();
+            return;
+        }
+
+        if (stopCount != _stopCount)
+        {
             return;
         }
 
@@ -185,6 +196,7 @@ public sealed partial class LockMonitorViewModel : ToolViewModelBase
 
     private void StopMonitoring()
     {
+        _stopCount++;
         CancellationTokenSource? cancellation = _monitorCancellation;
         if (cancellation is not null)
         {
