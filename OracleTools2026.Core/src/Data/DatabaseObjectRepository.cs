@@ -218,41 +218,41 @@ public sealed class DatabaseObjectRepository
             AddProperty("Banco de dados", "Plataforma", databaseRow[4]);
         }
 
-        var inst = await TryReadRowAsync(connection, InstanceSql, cancellationToken);
-        if (inst is not null)
+        var instanceRow = await TryReadRowAsync(connection, InstanceSql, cancellationToken);
+        if (instanceRow is not null)
         {
-            AddProperty("Instância", "Host", inst[0]);
-            AddProperty("Instância", "Status", inst[1]);
-            AddProperty("Instância", "Iniciada em", inst[2]);
-            AddProperty("Instância", "Tempo no ar", inst[3]);
+            AddProperty("Instância", "Host", instanceRow[0]);
+            AddProperty("Instância", "Status", instanceRow[1]);
+            AddProperty("Instância", "Iniciada em", instanceRow[2]);
+            AddProperty("Instância", "Tempo no ar", instanceRow[3]);
         }
 
-        var stg = await TryReadRowAsync(connection, StorageSql, cancellationToken);
-        if (stg is not null)
+        var storageRow = await TryReadRowAsync(connection, StorageSql, cancellationToken);
+        if (storageRow is not null)
         {
-            AddProperty("Armazenamento", "Alocado (datafiles)", stg[0]);
-            AddProperty("Armazenamento", "Utilizado (segmentos)", stg[1]);
+            AddProperty("Armazenamento", "Alocado (datafiles)", storageRow[0]);
+            AddProperty("Armazenamento", "Utilizado (segmentos)", storageRow[1]);
         }
 
-        var nls = await TryReadRowAsync(connection, NlsSql, cancellationToken);
-        if (nls is not null)
+        var nlsRow = await TryReadRowAsync(connection, NlsSql, cancellationToken);
+        if (nlsRow is not null)
         {
-            AddProperty("NLS", "Character set", nls[0]);
-            AddProperty("NLS", "National character set", nls[1]);
-            AddProperty("NLS", "Idioma", nls[2]);
-            AddProperty("NLS", "Território", nls[3]);
+            AddProperty("NLS", "Character set", nlsRow[0]);
+            AddProperty("NLS", "National character set", nlsRow[1]);
+            AddProperty("NLS", "Idioma", nlsRow[2]);
+            AddProperty("NLS", "Território", nlsRow[3]);
         }
 
-        var sess = await TryReadRowAsync(connection, SessionSql, cancellationToken);
-        if (sess is not null)
+        var sessionRow = await TryReadRowAsync(connection, SessionSql, cancellationToken);
+        if (sessionRow is not null)
         {
-            AddProperty("Sessão", "Usuário", sess[0]);
-            AddProperty("Sessão", "Schema atual", sess[1]);
-            AddProperty("Sessão", "SID", sess[2]);
-            AddProperty("Sessão", "Usuário do SO", sess[3]);
-            AddProperty("Sessão", "Terminal", sess[4]);
-            AddProperty("Sessão", "Endereço IP", sess[5]);
-            AddProperty("Sessão", "Fuso horário", sess[6]);
+            AddProperty("Sessão", "Usuário", sessionRow[0]);
+            AddProperty("Sessão", "Schema atual", sessionRow[1]);
+            AddProperty("Sessão", "SID", sessionRow[2]);
+            AddProperty("Sessão", "Usuário do SO", sessionRow[3]);
+            AddProperty("Sessão", "Terminal", sessionRow[4]);
+            AddProperty("Sessão", "Endereço IP", sessionRow[5]);
+            AddProperty("Sessão", "Fuso horário", sessionRow[6]);
         }
 
         // These entries come from the local session settings, not from a query, so they appear
@@ -471,17 +471,17 @@ public sealed class DatabaseObjectRepository
     {
         // The list holds the invalid objects; with none, the input is returned without querying
         // errors.
-        var owners = objects.Where(o => o.Status == "INVALID").ToList();
-        if (owners.Count == 0)
+        var invalidObjects = objects.Where(o => o.Status == "INVALID").ToList();
+        if (invalidObjects.Count == 0)
         {
             return objects;
         }
 
         // Com um único objeto inválido, filtra os erros por owner+nome em vez de ler todos.
-        var filter = owners.Count == 1 ? (owners[0].Owner, owners[0].Name) : (ValueTuple<string, string>?)null;
+        var filter = invalidObjects.Count == 1 ? (invalidObjects[0].Owner, invalidObjects[0].Name) : (ValueTuple<string, string>?)null;
         // With several invalid objects, errors for every object the user can see are read in one
         // query and matched in memory.
-        Dictionary<(string, string, string), string>? errors = await GetCompileErrorsAsync(connection, filter, cancellationToken);
+        var errors = await GetCompileErrorsAsync(connection, filter, cancellationToken);
         if (errors.Count == 0)
         {
             return objects;

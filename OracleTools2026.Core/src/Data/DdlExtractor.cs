@@ -164,7 +164,7 @@ public sealed partial class DdlExtractor
     private static async Task<ObjectInfo?> GetObjectInfoAsync(OracleConnection connection, string owner, string name,
         CancellationToken cancellationToken)
     {
-        var command = connection.CreateTextCommand(
+        await using var command = connection.CreateTextCommand(
             "SELECT MIN(OBJECT_TYPE) KEEP (DENSE_RANK FIRST ORDER BY CASE OBJECT_TYPE WHEN 'JAVA CLASS' THEN 1 ELSE 0 END),\n" +
             "       MIN(CREATED), MAX(LAST_DDL_TIME), MIN(STATUS)\n" +
             "FROM ALL_OBJECTS\n" +
@@ -174,8 +174,6 @@ public sealed partial class DdlExtractor
             "  AND OBJECT_TYPE <> 'SYNONYM'",
             ("owner", owner), ("objectName", name));
 
-        // Binding the command to a using variable disposes it when the method returns.
-        await using var command01 = command;
         await using var reader = await command.ExecuteReaderAsync(cancellationToken);
         if (!await reader.ReadAsync(cancellationToken) || reader.IsDBNull(0))
         {
@@ -267,11 +265,10 @@ public sealed partial class DdlExtractor
         // Errors are loaded completely before the source reader opens, so the two readers are
         // never open at the same time.
         var errorsByLine = inlineErrors ? await ReadErrorsByLineAsync(connection, owner, name, sourceType, cancellationToken) : new();
-        var command = connection.CreateTextCommand(
+        await using var command = connection.CreateTextCommand(
             "SELECT TEXT, LINE\nFROM ALL_SOURCE\nWHERE OWNER = :owner\n  AND NAME = :objectName\n  AND TYPE = :sourceType\nORDER BY LINE",
             ("owner", owner), ("objectName", name), ("sourceType", sourceType));
 
-        await using var command01 = command;
         await using var reader = await command.ExecuteReaderAsync(cancellationToken);
         var source = new StringBuilder();
         var isFirstLine = true;
@@ -342,10 +339,9 @@ public sealed partial class DdlExtractor
     private static async Task<Dictionary<int, string>> ReadErrorsByLineAsync(OracleConnection connection, string owner,
         string name, string sourceType, CancellationToken cancellationToken)
     {
-        var command = connection.CreateTextCommand(
+        await using var command = connection.CreateTextCommand(
             "SELECT LINE, TEXT\nFROM ALL_ERRORS\nWHERE OWNER = :owner\n  AND NAME = :objectName\n  AND TYPE = :sourceType\nORDER BY LINE, SEQUENCE",
             ("owner", owner), ("objectName", name), ("sourceType", sourceType));
-        await using var command01 = command;
         await using var reader = await command.ExecuteReaderAsync(cancellationToken);
         var errors = new Dictionary<int, string>();
         while (await reader.ReadAsync(cancellationToken))
@@ -368,10 +364,9 @@ public sealed partial class DdlExtractor
     private static async Task<bool> IsTriggerDisabledAsync(OracleConnection connection, string owner, string name,
         CancellationToken cancellationToken)
     {
-        var command = connection.CreateTextCommand(
+        await using var command = connection.CreateTextCommand(
             "SELECT STATUS FROM ALL_TRIGGERS WHERE OWNER = :owner AND TRIGGER_NAME = :objectName",
             ("owner", owner), ("objectName", name));
-        await using var command01 = command;
         // When no trigger row exists the result is null, which counts as enabled.
         var status = await command.ExecuteScalarAsync(cancellationToken) as string;
         return string.Equals(status?.Trim(), "DISABLED", StringComparison.OrdinalIgnoreCase);
@@ -402,11 +397,10 @@ public sealed partial class DdlExtractor
         CancellationToken cancellationToken)
     {
         var columns = new List<string>();
-        var command = connection.CreateTextCommand(
-            "SELECT COLUMN_NAME\nFROM ALL_TAB_COLUMNS\nWHERE OWNER = :owner\n  AND TABLE_NAME = :objectName\nORDER BY COLUMN_ID",
-            ("owner", owner), ("objectName", name));
         // The column reader is disposed before the view-text query runs on the same connection.
-        await using (var command01 = command)
+        await using (var command = connection.CreateTextCommand(
+            "SELECT COLUMN_NAME\nFROM ALL_TAB_COLUMNS\nWHERE OWNER = :owner\n  AND TABLE_NAME = :objectName\nORDER BY COLUMN_ID",
+            ("owner", owner), ("objectName", name)))
         await using (var columnsReader = await command.ExecuteReaderAsync(cancellationToken))
         {
             while (await columnsReader.ReadAsync(cancellationToken))
@@ -415,10 +409,9 @@ public sealed partial class DdlExtractor
             }
         }
 
-        var viewCommand = connection.CreateTextCommand(
+        await using var viewCommand = connection.CreateTextCommand(
             "SELECT TEXT FROM ALL_VIEWS WHERE OWNER = :owner AND VIEW_NAME = :objectName",
             ("owner", owner), ("objectName", name));
-        await using var command02 = viewCommand;
         // ALL_VIEWS.TEXT is a LONG column, and -1 makes the provider fetch the entire value
         // instead of a truncated prefix.
         viewCommand.InitialLONGFetchSize = -1;
@@ -444,14 +437,13 @@ public sealed partial class DdlExtractor
     private static async Task<string> ExtractSequenceAsync(OracleConnection connection, string owner, string name,
         CancellationToken cancellationToken)
     {
-        var command = connection.CreateTextCommand(
+        await using var command = connection.CreateTextCommand(
             "SELECT LAST_NUMBER, INCREMENT_BY, MAX_VALUE, MIN_VALUE, CYCLE_FLAG, CACHE_SIZE, ORDER_FLAG\n" +
             "FROM ALL_SEQUENCES\n" +
             "WHERE SEQUENCE_OWNER = :owner\n" +
             "  AND SEQUENCE_NAME = :objectName",
             ("owner", owner), ("objectName", name));
 
-        await using var command01 = command;
         await using var reader = await command.ExecuteReaderAsync(cancellationToken);
         if (!await reader.ReadAsync(cancellationToken))
         {
@@ -483,7 +475,7 @@ public sealed partial class DdlExtractor
     private static async Task<string> ExtractJobAsync(OracleConnection connection, string owner, string name,
         CancellationToken cancellationToken)
     {
-        var command = connection.CreateTextCommand(
+        await using var command = connection.CreateTextCommand(
             "SELECT OWNER, JOB_NAME, PROGRAM_OWNER, PROGRAM_NAME, JOB_TYPE, JOB_ACTION,\n" +
             "       SCHEDULE_OWNER, SCHEDULE_NAME, REPEAT_INTERVAL, ENABLED, COMMENTS\n" +
             "FROM ALL_SCHEDULER_JOBS\n" +
@@ -491,7 +483,6 @@ public sealed partial class DdlExtractor
             "  AND JOB_NAME = :objectName",
             ("owner", owner), ("objectName", name));
 
-        await using var command01 = command;
         await using var reader = await command.ExecuteReaderAsync(cancellationToken);
         if (!await reader.ReadAsync(cancellationToken))
         {
@@ -543,11 +534,10 @@ public sealed partial class DdlExtractor
     private static async Task<string> ExtractSynonymsAsync(OracleConnection connection, string owner, string name,
         CancellationToken cancellationToken)
     {
-        var command = connection.CreateTextCommand(
+        await using var command = connection.CreateTextCommand(
             "SELECT OWNER, SYNONYM_NAME\nFROM ALL_SYNONYMS\nWHERE TABLE_OWNER = :owner\n  AND TABLE_NAME = :objectName\nORDER BY OWNER, SYNONYM_NAME",
             ("owner", owner), ("objectName", name));
 
-        await using var command01 = command;
         await using var reader = await command.ExecuteReaderAsync(cancellationToken);
         var synonyms = new StringBuilder();
         while (await reader.ReadAsync(cancellationToken))
@@ -571,11 +561,10 @@ public sealed partial class DdlExtractor
     private static async Task<string> ExtractGrantsAsync(OracleConnection connection, string owner, string name,
         CancellationToken cancellationToken)
     {
-        var command = connection.CreateTextCommand(
+        await using var command = connection.CreateTextCommand(
             "SELECT GRANTEE, PRIVILEGE, GRANTABLE\nFROM ALL_TAB_PRIVS\nWHERE TABLE_SCHEMA = :owner\n  AND TABLE_NAME = :objectName\nORDER BY GRANTEE, PRIVILEGE",
             ("owner", owner), ("objectName", name));
 
-        await using var command01 = command;
         await using var reader = await command.ExecuteReaderAsync(cancellationToken);
         var privileges = new List<(string Grantee, string Privilege, bool WithGrantOption)>();
         while (await reader.ReadAsync(cancellationToken))

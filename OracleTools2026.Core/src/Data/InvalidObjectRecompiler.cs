@@ -29,7 +29,7 @@ public sealed class InvalidObjectRecompiler(IOracleSession session)
 
     /// <summary>
     /// Requires a connected session, because OpenConnectionAsync throws otherwise. The connection
-    /// stays private to this call and is disposed in the outer finally.
+    /// stays private to this call and is disposed when it returns or throws.
     /// </summary>
     public async Task<RecompileResult> RecompileAsync(
         IProgress<ProgressInfo>? progress = null, CancellationToken cancellationToken = default)
@@ -38,124 +38,87 @@ public sealed class InvalidObjectRecompiler(IOracleSession session)
         // breaks early.
         StringBuilder report = new StringBuilder();
         bool anyRecompiled = false;
-        OracleConnection connection = await _session.OpenConnectionAsync(cancellationToken);
-        try
+        await using OracleConnection connection = await _session.OpenConnectionAsync(cancellationToken);
+        for (int attempt = 1; attempt <= MaxAttempts; attempt++)
         {
-            for (int attempt = 1; attempt <= MaxAttempts; attempt++)
+            AppendLog("Buscando quantidade de objetos inválidos antes", report, attempt);
+            // A zero count here ends the run before any statement list is built.
+            int before = await CountInvalidAsync(connection, cancellationToken);
+            if (before == 0)
             {
-                AppendLog(
-                    $"Buscando quantidade de objetos inválidos antes",
-                    ref report,
-                    ref attempt);
-                // A zero count here ends the run before any statement list is built.
-                int before = await InvalidObjectRecompiler.CountInvalidAsync(connection, cancellationToken);
-                if (before == 0)
-                {
-                    AppendLog(
-                        $"Nenhum objeto inválido encontrado, encerrando execução",
-                        ref report,
-                        ref attempt);
-                    break;
-                }
-
-                // The list is rebuilt on every pass, so objects that became valid drop out and
-                // objects invalidated by an earlier compile are picked up.
-                IReadOnlyList<InvalidObjectRecompiler.CompileStatement> statements =
-                    await InvalidObjectRecompiler.GetCompileStatementsAsync(connection, cancellationToken);
-                for (int i = 0; i < statements.Count; i++)
-                {
-                    // Checked between statements, so a cancel stops the run before the next
-                    // statement is sent. The statement already running still receives the token
-                    // through ExecuteNonQueryAsync.
-                    cancellationToken.ThrowIfCancellationRequested();
-                    InvalidObjectRecompiler.CompileStatement cmpSt = statements[i];
-                    // Progress counts within one pass: the current value runs from 1 to
-                    // statements.Count and restarts at 1 on the next attempt, with the attempt
-                    // number carried only in the message.
-                    progress?.Report(
-                        new ProgressInfo(
-                            i + 1,
-                            statements.Count,
-                            $"Tentativa {attempt} - Recompilando {cmpSt.Description}"));
-                    AppendLog(
-                        $"Recompilando " + cmpSt.Description,
-                        ref report,
-                        ref attempt);
-                    // Only OracleException is absorbed here: the failure is recorded and the loop
-                    // moves on, so a later pass can retry that object.
-                    try
-                    {
-                        OracleCommand oracleCommand = OracleExtensions.CreateTextCommand(connection, cmpSt.Sql);
-                        try
-                        {
-                            await oracleCommand.ExecuteNonQueryAsync(cancellationToken);
-                        }
-                        finally
-                        {
-                            if (oracleCommand != null)
-                                await oracleCommand.DisposeAsync();
-                        }
-                    }
-                    catch (OracleException ex)
-                    {
-                        // Error lines carry no attempt prefix, unlike AppendLog lines, and follow
-                        // the line naming the statement that failed.
-                        report.Append($"ERRO: {ex.Message}\r\n");
-                    }
-                }
-
-                AppendLog(
-                    $"Buscando quantidade de objetos inválidos depois",
-                    ref report,
-                    ref attempt);
-                int after = await InvalidObjectRecompiler.CountInvalidAsync(connection, cancellationToken);
-                AppendLog(
-                    $"Objetos inválidos antes = {before} objetos inválidos depois = {after}",
-                    ref report,
-                    ref attempt);
-                // The |= keeps the flag true once any pass has lowered the count. For example,
-                // passes going 12→5 and then 5→5 give anyRecompiled true and stop on the second
-                // pass.
-                anyRecompiled |= after < before;
-                if (after == 0)
-                {
-                    AppendLog(
-                        $"Nenhum objeto inválido encontrado, encerrando execução",
-                        ref report,
-                        ref attempt);
-                    break;
-                }
-
-                // A pass that made no progress would only rerun the same statements, so the loop
-                // stops here.
-                if (after == before)
-                {
-                    AppendLog(
-                        $"Objetos inválidos antes igual a quantidade de objetos inválidos depois, encerrando execução",
-                        ref report,
-                        ref attempt);
-                    break;
-                }
-
-                // Only logs. The for condition itself ends the loop after attempt 10, which is why
-                // the message changes when attempt equals MaxAttempts.
-                AppendLog(
-                    attempt < MaxAttempts
-                        ? "Objetos inválidos antes diferente da quantidade de objetos inválidos depois, executando mais uma vez"
-                        : "Limite de tentativas atingido, encerrando execução",
-                    ref report,
-                    ref attempt);
+                AppendLog("Nenhum objeto inválido encontrado, encerrando execução", report, attempt);
+                break;
             }
 
-            // Reached through every break and when the attempts run out. Exceptions skip this line
-            // but still dispose the connection below.
-            return new RecompileResult(anyRecompiled, report.ToString());
+            // The list is rebuilt on every pass, so objects that became valid drop out and
+            // objects invalidated by an earlier compile are picked up.
+            IReadOnlyList<CompileStatement> statements =
+                await GetCompileStatementsAsync(connection, cancellationToken);
+            for (int i = 0; i < statements.Count; i++)
+            {
+                // Checked between statements, so a cancel stops the run before the next
+                // statement is sent. The statement already running still receives the token
+                // through ExecuteNonQueryAsync.
+                cancellationToken.ThrowIfCancellationRequested();
+                CompileStatement statement = statements[i];
+                // Progress counts within one pass: the current value runs from 1 to
+                // statements.Count and restarts at 1 on the next attempt, with the attempt
+                // number carried only in the message.
+                progress?.Report(
+                    new ProgressInfo(
+                        i + 1,
+                        statements.Count,
+                        $"Tentativa {attempt} - Recompilando {statement.Description}"));
+                AppendLog("Recompilando " + statement.Description, report, attempt);
+                // Only OracleException is absorbed here: the failure is recorded and the loop
+                // moves on, so a later pass can retry that object.
+                try
+                {
+                    await using OracleCommand command = connection.CreateTextCommand(statement.Sql);
+                    await command.ExecuteNonQueryAsync(cancellationToken);
+                }
+                catch (OracleException ex)
+                {
+                    // Error lines carry no attempt prefix, unlike AppendLog lines, and follow
+                    // the line naming the statement that failed.
+                    report.Append($"ERRO: {ex.Message}\r\n");
+                }
+            }
+
+            AppendLog("Buscando quantidade de objetos inválidos depois", report, attempt);
+            int after = await CountInvalidAsync(connection, cancellationToken);
+            AppendLog($"Objetos inválidos antes = {before} objetos inválidos depois = {after}", report, attempt);
+            // The |= keeps the flag true once any pass has lowered the count. For example,
+            // passes going 12→5 and then 5→5 give anyRecompiled true and stop on the second
+            // pass.
+            anyRecompiled |= after < before;
+            if (after == 0)
+            {
+                AppendLog("Nenhum objeto inválido encontrado, encerrando execução", report, attempt);
+                break;
+            }
+
+            // A pass that made no progress would only rerun the same statements, so the loop
+            // stops here.
+            if (after == before)
+            {
+                AppendLog("Objetos inválidos antes igual a quantidade de objetos inválidos depois, encerrando execução", report, attempt);
+                break;
+            }
+
+            // Only logs. The for condition itself ends the loop after attempt 10, which is why
+            // the message changes when attempt equals MaxAttempts.
+            AppendLog(
+                attempt < MaxAttempts
+                    ? "Objetos inválidos antes diferente da quantidade de objetos inválidos depois, executando mais uma vez"
+                    : "Limite de tentativas atingido, encerrando execução",
+                report,
+                attempt);
         }
-        finally
-        {
-            if (connection != null)
-                await connection.DisposeAsync();
-        }
+
+        // Reached through every break and when the attempts run out. Exceptions skip this line
+        // but still dispose the connection.
+        return new RecompileResult(anyRecompiled, report.ToString());
     }
 
     /// <summary>
@@ -164,124 +127,86 @@ public sealed class InvalidObjectRecompiler(IOracleSession session)
     private static async Task<int> CountInvalidAsync(
         OracleConnection connection, CancellationToken cancellationToken)
     {
-        OracleCommand command = connection.CreateTextCommand(
+        await using OracleCommand command = connection.CreateTextCommand(
             "SELECT COUNT(*)\r\nFROM ALL_OBJECTS\r\nWHERE STATUS <> 'VALID'");
-        try
-        {
-            object? value = await command.ExecuteScalarAsync(cancellationToken);
-            return Convert.ToInt32(value);
-        }
-        finally
-        {
-            if (command != null)
-                await command.DisposeAsync();
-        }
+        return Convert.ToInt32(await command.ExecuteScalarAsync(cancellationToken));
     }
 
     /// <summary>
     /// Builds the statements with two queries: code objects first, then invalid synonyms appended
     /// after them, so synonyms always compile last in a pass.
     /// </summary>
-    private static async Task<IReadOnlyList<InvalidObjectRecompiler.CompileStatement>> GetCompileStatementsAsync(
+    private static async Task<IReadOnlyList<CompileStatement>> GetCompileStatementsAsync(
         OracleConnection connection, CancellationToken cancellationToken)
     {
-        List<InvalidObjectRecompiler.CompileStatement> statements = new List<InvalidObjectRecompiler.CompileStatement>();
+        List<CompileStatement> statements = new List<CompileStatement>();
         // Sorts types and packages (group 0) before procedures, functions, triggers and views
         // (group 1), then by name, then by COMPILE_ORDER so a spec precedes the body of the same
         // name. SYS-owned objects are excluded.
-        OracleCommand command = connection.CreateTextCommand(
-            "SELECT OWNER, OBJECT_NAME, OBJECT_TYPE,\r\n       CASE OBJECT_TYPE\r\n           WHEN 'TYPE' THEN 1 WHEN 'TYPE BODY' THEN 2\r\n           WHEN 'PACKAGE' THEN 3 WHEN 'PACKAGE BODY' THEN 4\r\n           ELSE 5\r\n       END AS COMPILE_ORDER\r\nFROM ALL_OBJECTS\r\nWHERE OBJECT_TYPE IN ('TYPE', 'TYPE BODY', 'PACKAGE', 'PACKAGE BODY', 'PROCEDURE', 'FUNCTION', 'TRIGGER', 'VIEW')\r\n  AND STATUS <> 'VALID'\r\n  AND OWNER <> 'SYS'\r\nORDER BY CASE WHEN OBJECT_TYPE IN ('PROCEDURE', 'FUNCTION', 'TRIGGER', 'VIEW') THEN 1 ELSE 0 END,\r\n         OBJECT_NAME, COMPILE_ORDER");
-        try
+        await using (OracleCommand command = connection.CreateTextCommand(
+            "SELECT OWNER, OBJECT_NAME, OBJECT_TYPE,\r\n       CASE OBJECT_TYPE\r\n           WHEN 'TYPE' THEN 1 WHEN 'TYPE BODY' THEN 2\r\n           WHEN 'PACKAGE' THEN 3 WHEN 'PACKAGE BODY' THEN 4\r\n           ELSE 5\r\n       END AS COMPILE_ORDER\r\nFROM ALL_OBJECTS\r\nWHERE OBJECT_TYPE IN ('TYPE', 'TYPE BODY', 'PACKAGE', 'PACKAGE BODY', 'PROCEDURE', 'FUNCTION', 'TRIGGER', 'VIEW')\r\n  AND STATUS <> 'VALID'\r\n  AND OWNER <> 'SYS'\r\nORDER BY CASE WHEN OBJECT_TYPE IN ('PROCEDURE', 'FUNCTION', 'TRIGGER', 'VIEW') THEN 1 ELSE 0 END,\r\n         OBJECT_NAME, COMPILE_ORDER"))
+        await using (OracleDataReader reader = await command.ExecuteReaderAsync(cancellationToken))
         {
-            OracleDataReader reader = await command.ExecuteReaderAsync(cancellationToken);
-            try
+            while (await reader.ReadAsync(cancellationToken))
             {
-                while (await reader.ReadAsync(cancellationToken))
+                string owner = reader.GetString(0);
+                string name = reader.GetString(1);
+                string type = reader.GetString(2);
+                // Owner and name are double-quoted so mixed-case or special names survive,
+                // while the description keeps them unquoted for display.
+                string fullName = OracleExtensions.Quote(owner, name);
+                // Bodies need the COMPILE BODY form on the parent: PACKAGE BODY HR.PKG becomes
+                // ALTER PACKAGE "HR"."PKG" COMPILE BODY, while a PROCEDURE HR.P becomes ALTER
+                // PROCEDURE "HR"."P" COMPILE.
+                string compileCmd = type switch
                 {
-                    string owner = reader.GetString(0);
-                    string name = reader.GetString(1);
-                    string type = reader.GetString(2);
-                    // Owner and name are double-quoted so mixed-case or special names survive,
-                    // while the description keeps them unquoted for display.
-                    string fullName = OracleExtensions.Quote(owner, name);
-                    // Bodies need the COMPILE BODY form on the parent: PACKAGE BODY HR.PKG becomes
-                    // ALTER PACKAGE "HR"."PKG" COMPILE BODY, while a PROCEDURE HR.P becomes ALTER
-                    // PROCEDURE "HR"."P" COMPILE.
-                    string compileCmd = type switch
-                    {
-                        "PACKAGE BODY" => "ALTER PACKAGE " + fullName + " COMPILE BODY",
-                        "TYPE BODY" => "ALTER TYPE " + fullName + " COMPILE BODY",
-                        _ => $"ALTER {type} {fullName} COMPILE",
-                    };
-                    statements.Add(new InvalidObjectRecompiler.CompileStatement($"{type}: {owner}.{name}", compileCmd));
-                }
+                    "PACKAGE BODY" => "ALTER PACKAGE " + fullName + " COMPILE BODY",
+                    "TYPE BODY" => "ALTER TYPE " + fullName + " COMPILE BODY",
+                    _ => $"ALTER {type} {fullName} COMPILE",
+                };
+                statements.Add(new CompileStatement($"{type}: {owner}.{name}", compileCmd));
             }
-            finally
-            {
-                if (reader != null)
-                    await reader.DisposeAsync();
-            }
-        }
-        finally
-        {
-            if (command != null)
-                await command.DisposeAsync();
         }
 
         // DISTINCT collapses duplicate join rows for the same synonym, because the join matches
         // only on owner and name.
-        command = connection.CreateTextCommand(
-            "SELECT DISTINCT O.OWNER, O.OBJECT_NAME, S.TABLE_OWNER, S.TABLE_NAME, S.DB_LINK\r\nFROM ALL_OBJECTS O\r\n    INNER JOIN ALL_SYNONYMS S\r\n    ON O.OWNER = S.OWNER\r\n    AND O.OBJECT_NAME = S.SYNONYM_NAME\r\nWHERE O.OBJECT_TYPE = 'SYNONYM'\r\n  AND O.STATUS <> 'VALID'\r\nORDER BY O.OBJECT_NAME");
-        try
+        await using (OracleCommand command = connection.CreateTextCommand(
+            "SELECT DISTINCT O.OWNER, O.OBJECT_NAME, S.TABLE_OWNER, S.TABLE_NAME, S.DB_LINK\r\nFROM ALL_OBJECTS O\r\n    INNER JOIN ALL_SYNONYMS S\r\n    ON O.OWNER = S.OWNER\r\n    AND O.OBJECT_NAME = S.SYNONYM_NAME\r\nWHERE O.OBJECT_TYPE = 'SYNONYM'\r\n  AND O.STATUS <> 'VALID'\r\nORDER BY O.OBJECT_NAME"))
+        await using (OracleDataReader reader = await command.ExecuteReaderAsync(cancellationToken))
         {
-            OracleDataReader reader = await command.ExecuteReaderAsync(cancellationToken);
-            try
+            while (await reader.ReadAsync(cancellationToken))
             {
-                while (await reader.ReadAsync(cancellationToken))
-                {
-                    string owner = reader.GetString(0);
-                    string name = reader.GetString(1);
-                    // The target owner and table name are read through GetStringOrEmpty because
-                    // those columns can be NULL. A NULL owner, as for a remote object named
-                    // without one, is left out, and a database link follows the name after "@".
-                    string targetOwner = OracleExtensions.GetStringOrEmpty(reader, 2);
-                    string fullName = (targetOwner.Length > 0 ? OracleExtensions.Quote(targetOwner) + "." : "")
-                        + OracleExtensions.Quote(OracleExtensions.GetStringOrEmpty(reader, 3))
-                        + (reader.IsDBNull(4) ? "" : "@" + reader.GetString(4));
-                    // Public synonyms are recreated with CREATE OR REPLACE pointing at their
-                    // recorded target, while private ones are recompiled with ALTER SYNONYM.
-                    statements.Add(
-                        owner == "PUBLIC"
-                            ? new InvalidObjectRecompiler.CompileStatement(
-                                "Sinônimo Público: " + name,
-                                "CREATE OR REPLACE PUBLIC SYNONYM " + OracleExtensions.Quote(name) + " FOR " + fullName)
-                            : new InvalidObjectRecompiler.CompileStatement(
-                                "Sinônimo: " + owner + "." + name,
-                                "ALTER SYNONYM " + OracleExtensions.Quote(owner, name) + " COMPILE"));
-                }
+                string owner = reader.GetString(0);
+                string name = reader.GetString(1);
+                // The target owner and table name are read through GetStringOrEmpty because
+                // those columns can be NULL. A NULL owner, as for a remote object named
+                // without one, is left out, and a database link follows the name after "@".
+                string targetOwner = reader.GetStringOrEmpty(2);
+                string fullName = (targetOwner.Length > 0 ? OracleExtensions.Quote(targetOwner) + "." : "")
+                    + OracleExtensions.Quote(reader.GetStringOrEmpty(3))
+                    + (reader.IsDBNull(4) ? "" : "@" + reader.GetString(4));
+                // Public synonyms are recreated with CREATE OR REPLACE pointing at their
+                // recorded target, while private ones are recompiled with ALTER SYNONYM.
+                statements.Add(
+                    owner == "PUBLIC"
+                        ? new CompileStatement(
+                            "Sinônimo Público: " + name,
+                            "CREATE OR REPLACE PUBLIC SYNONYM " + OracleExtensions.Quote(name) + " FOR " + fullName)
+                        : new CompileStatement(
+                            "Sinônimo: " + owner + "." + name,
+                            "ALTER SYNONYM " + OracleExtensions.Quote(owner, name) + " COMPILE"));
             }
-            finally
-            {
-                if (reader != null)
-                    await reader.DisposeAsync();
-            }
-        }
-        finally
-        {
-            if (command != null)
-                await command.DisposeAsync();
         }
 
         return statements;
     }
 
     /// <summary>
-    /// Prefixes each message with the current attempt number and ends it with CRLF. Both refs are
-    /// only read.
+    /// Prefixes each message with the current attempt number and ends it with CRLF.
     /// </summary>
-    private static void AppendLog(string message, scoped ref StringBuilder sb, scoped ref int attempt)
+    private static void AppendLog(string message, StringBuilder report, int attempt)
     {
-        sb.Append($"Tentativa: {attempt} - {message}\r\n");
+        report.Append($"Tentativa: {attempt} - {message}\r\n");
     }
 
     /// <summary>

@@ -32,7 +32,7 @@ internal static partial class OracleExtensions
 
     public static DateTime? GetDateTimeOrNull(this OracleDataReader reader, int ordinal)
     {
-        return !reader.IsDBNull(ordinal) ? new DateTime?(reader.GetDateTime(ordinal)) : new DateTime?();
+        return !reader.IsDBNull(ordinal) ? reader.GetDateTime(ordinal) : null;
     }
 
     public static long GetInt64OrZero(this OracleDataReader reader, int ordinal)
@@ -60,7 +60,7 @@ internal static partial class OracleExtensions
     {
         // Names matching the uppercase unquoted pattern stay bare (EMP). Anything else, such as
         // emp, MY-TABLE or a reserved word like DATE, is quoted.
-        return !OracleExtensions.SimpleIdentifierPattern().IsMatch(identifier) || ReservedWords.Contains(identifier)
+        return !SimpleIdentifierPattern().IsMatch(identifier) || ReservedWords.Contains(identifier)
             ? Quote(identifier) : identifier;
     }
 

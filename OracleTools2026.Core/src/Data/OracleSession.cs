@@ -26,34 +26,26 @@ public sealed class OracleSession(IAppSettings settings) : IOracleSession
 
     public async Task TestAsync(ConnectionInfo connection, CancellationToken cancellationToken = default)
     {
-        OracleConnection oracleConnection = this.CreateConnection(connection);
-        try
-        {
-            await oracleConnection.OpenAsync(cancellationToken);
-        }
-        finally
-        {
-            if (oracleConnection != null)
-                await oracleConnection.DisposeAsync();
-        }
+        await using OracleConnection oracleConnection = CreateConnection(connection);
+        await oracleConnection.OpenAsync(cancellationToken);
     }
 
     public async Task ConnectAsync(ConnectionInfo connection, CancellationToken cancellationToken = default)
     {
         // If the test throws, Current, the settings and the event are all left untouched.
-        await this.TestAsync(connection, cancellationToken);
-        this.Current = connection;
-        this._settings.LastLoginUser = connection.StoredUser;
-        this._settings.LastLoginDataSource = connection.DataSource;
-        this.ConnectionChanged?.Invoke(this, EventArgs.Empty);
+        await TestAsync(connection, cancellationToken);
+        Current = connection;
+        _settings.LastLoginUser = connection.StoredUser;
+        _settings.LastLoginDataSource = connection.DataSource;
+        ConnectionChanged?.Invoke(this, EventArgs.Empty);
     }
 
     public async Task<OracleConnection> OpenConnectionAsync(CancellationToken cancellationToken = default)
     {
-        ConnectionInfo? connection = this.Current;
+        ConnectionInfo? connection = Current;
         if (connection == null || !connection.IsComplete)
             throw new InvalidOperationException("Não há conexão com o banco de dados.");
-        OracleConnection oracleConnection = this.CreateConnection(connection);
+        OracleConnection oracleConnection = CreateConnection(connection);
         try
         {
             await oracleConnection.OpenAsync(cancellationToken);
@@ -73,7 +65,7 @@ public sealed class OracleSession(IAppSettings settings) : IOracleSession
         OracleConnection oracleConnection = new OracleConnection(connection.BuildConnectionString());
         // TnsAdmin is set only when the settings path yields a folder, so TNS aliases in the data
         // source can be resolved from it.
-        string? tnsAdminFolder = TnsNamesParser.GetTnsAdminFolder(this._settings.TnsNamesPath);
+        string? tnsAdminFolder = TnsNamesParser.GetTnsAdminFolder(_settings.TnsNamesPath);
         if (tnsAdminFolder != null)
             oracleConnection.TnsAdmin = tnsAdminFolder;
         return oracleConnection;

@@ -6,7 +6,6 @@
  */
 using System.Text.RegularExpressions;
 using OracleTools2026.Models;
-using OracleTools2026.Settings;
 using Oracle.ManagedDataAccess.Client;
 
 namespace OracleTools2026.Data;
@@ -17,56 +16,25 @@ public sealed class ScriptRunner(IOracleSession session)
 
     public async Task<QueryResult> ExecuteQueryAsync(string sql, CancellationToken cancellationToken = default)
     {
-        OracleConnection connection = await _session.OpenConnectionAsync(cancellationToken);
-        try
+        await using OracleConnection connection = await _session.OpenConnectionAsync(cancellationToken);
+        await using OracleCommand command = connection.CreateTextCommand(NormalizeStatement(sql));
+        // Cancellation also calls command.Cancel, which interrupts the running server call
+        // and not just the awaits. The registration is disposed before the command.
+        await using CancellationTokenRegistration cancelRegistration = cancellationToken.Register(command.Cancel);
+        await using OracleDataReader reader = await command.ExecuteReaderAsync(cancellationToken);
+        List<string> columns = Enumerable.Range(0, reader.FieldCount)
+            .Select(reader.GetName).ToList();
+        List<object?[]> rows = new List<object?[]>();
+        while (await reader.ReadAsync(cancellationToken))
         {
-            OracleCommand command = connection.CreateTextCommand(ScriptRunner.NormalizeStatement(sql));
-            try
-            {
-                // Cancellation also calls command.Cancel, which interrupts the running server call
-                // and not just the awaits. The registration is disposed before the command.
-                CancellationTokenRegistration cancelRegistration = cancellationToken.Register(command.Cancel);
-                try
-                {
-                    OracleDataReader reader = await command.ExecuteReaderAsync(cancellationToken);
-                    try
-                    {
-                        List<string> columns = Enumerable.Range(0, reader.FieldCount)
-                            .Select(reader.GetName).ToList();
-                        List<object?[]> rows = new List<object?[]>();
-                        while (await reader.ReadAsync(cancellationToken))
-                        {
-                            // Each row array has FieldCount entries in column order, matching the
-                            // columns list.
-                            object?[] values = new object?[reader.FieldCount];
-                            for (int i = 0; i < values.Length; ++i)
-                                values[i] = ScriptRunner.ReadValue(reader, i);
-                            rows.Add(values);
-                        }
-                        return new QueryResult(columns, rows);
-                    }
-                    finally
-                    {
-                        if (reader != null)
-                            await reader.DisposeAsync();
-                    }
-                }
-                finally
-                {
-                    await cancelRegistration.DisposeAsync();
-                }
-            }
-            finally
-            {
-                if (command != null)
-                    await command.DisposeAsync();
-            }
+            // Each row array has FieldCount entries in column order, matching the
+            // columns list.
+            object?[] values = new object?[reader.FieldCount];
+            for (int i = 0; i < values.Length; ++i)
+                values[i] = ReadValue(reader, i);
+            rows.Add(values);
         }
-        finally
-        {
-            if (connection != null)
-                await connection.DisposeAsync();
-        }
+        return new QueryResult(columns, rows);
     }
 
     internal static string NormalizeStatement(string sql)
@@ -83,16 +51,16 @@ public sealed class ScriptRunner(IOracleSession session)
             lines.RemoveAt(lines.Count - 1);
         }
 
-        string str = string.Join("\n", lines).Trim();
+        string statement = string.Join("\n", lines).Trim();
         // Blocks starting with BEGIN or DECLARE, and the CREATE of a procedure, function, trigger,
         // package or type body, keep their final semicolon, since END; is part of the PL/SQL.
         // Other statements lose every trailing semicolon.
-        if (!(str.StartsWith("BEGIN", StringComparison.OrdinalIgnoreCase) ||
-              str.StartsWith("DECLARE", StringComparison.OrdinalIgnoreCase) ||
-              Regex.IsMatch(str, @"^CREATE\s+(OR\s+REPLACE\s+)?((NON)?EDITIONABLE\s+)?(PROCEDURE|FUNCTION|TRIGGER|PACKAGE|TYPE\s+BODY)\b",
+        if (!(statement.StartsWith("BEGIN", StringComparison.OrdinalIgnoreCase) ||
+              statement.StartsWith("DECLARE", StringComparison.OrdinalIgnoreCase) ||
+              Regex.IsMatch(statement, @"^CREATE\s+(OR\s+REPLACE\s+)?((NON)?EDITIONABLE\s+)?(PROCEDURE|FUNCTION|TRIGGER|PACKAGE|TYPE\s+BODY)\b",
                   RegexOptions.IgnoreCase)))
-            return str.TrimEnd(';').TrimEnd();
-        return str;
+            return statement.TrimEnd(';').TrimEnd();
+        return statement;
     }
 
     private static object? ReadValue(OracleDataReader reader, int ordinal)
