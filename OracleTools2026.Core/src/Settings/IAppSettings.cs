@@ -6,8 +6,7 @@
 namespace OracleTools2026.Settings;
 
 /// <summary>
-/// General application settings, persisted in the user's roaming AppData folder.
-/// Only keys defined by the application can be read/written, mirroring the original tool.
+/// General application settings, persisted in the user's registry.
 /// </summary>
 public interface IAppSettings
 {

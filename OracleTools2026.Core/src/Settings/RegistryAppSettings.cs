@@ -46,7 +46,7 @@ public sealed class RegistryAppSettings : IAppSettings
         return key?.GetValue(name)?.ToString() ?? "";
     }
 
-    public void SetValue(string name, string value)
+    public void SetValue(string name, string? value)
     {
         using var key = Registry.CurrentUser.CreateSubKey(RegistryPath)!;
         key.SetValue(name, value ?? "");
@@ -60,7 +60,7 @@ public sealed class RegistryAppSettings : IAppSettings
 
     public bool GetFlag(string name)
     {
-        switch (GetValue(name)?.Trim().ToUpperInvariant())
+        switch (GetValue(name).Trim().ToUpperInvariant())
         {
             case "TRUE" or "SIM" or "1":
                 return true;

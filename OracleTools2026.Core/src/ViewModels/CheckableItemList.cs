@@ -10,7 +10,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 namespace OracleTools2026.ViewModels;
 
 /// <summary>
-/// 체크 상태를 가진 항목. Checkable を持つ項目。
+/// An item with a checked state.
 /// </summary>
 public abstract partial class CheckableItem : ObservableObject
 {
@@ -19,7 +19,7 @@ public abstract partial class CheckableItem : ObservableObject
 }
 
 /// <summary>
-/// CheckableItem の一覧。すべて選択／すべて解除をサポートする。
+/// A list of checkable items that can check or uncheck them all at once.
 /// </summary>
 public sealed class CheckableItemList<T> : ItemList<T>
     where T : CheckableItem
@@ -30,26 +30,26 @@ public sealed class CheckableItemList<T> : ItemList<T>
     /// </summary>
     private bool _updatingAll;
 
-    /// <summary>チェック済み項目の件数を返す。</summary>
+    /// <summary>The number of checked items.</summary>
     public int CheckedCount => Items.Count(i => i.IsChecked);
 
-    /// <summary>チェック済み項目を返す。</summary>
+    /// <summary>The checked items.</summary>
     public IReadOnlyList<T> CheckedItems => Items.Where(i => i.IsChecked).ToList();
 
-    /// <summary>すべてチェックされているか（null は不定）。 全選択状態（null は不定）。</summary>
+    /// <summary>Whether every item is checked; null when only some are.</summary>
     public bool? AllChecked
     {
         get
         {
-            int c = CheckedCount;
+            int checkedCount = CheckedCount;
             // Zero is tested first, so an empty list reads as false, not true; with 3 items and 1
             // checked the result is null.
-            if (c == 0)
+            if (checkedCount == 0)
             {
                 return false;
             }
 
-            if (c == Items.Count)
+            if (checkedCount == Items.Count)
             {
                 return true;
             }
@@ -59,13 +59,13 @@ public sealed class CheckableItemList<T> : ItemList<T>
         set
         {
             // A null from the view unchecks everything.
-            bool v = value ?? false;
+            bool isChecked = value ?? false;
             _updatingAll = true;
             try
             {
                 foreach (var item in Items)
                 {
-                    item.IsChecked = v;
+                    item.IsChecked = isChecked;
                 }
             }
             finally
@@ -111,16 +111,15 @@ public sealed class CheckableItemList<T> : ItemList<T>
 }
 
 /// <summary>
-/// ViewModel で使う項目一覧。
-/// ViewModel が使用する項目リスト。
+/// The items a view model lists, with the user's selection.
 /// </summary>
 public class ItemList<T> : ObservableObject
     where T : class
 {
-    /// <summary>候補一覧。候補一覧。</summary>
+    /// <summary>The listed items.</summary>
     public ObservableCollection<T> Items { get; } = new();
 
-    /// <summary>UI で選択されている項目。UI で選択された項目。</summary>
+    /// <summary>The items selected in the view.</summary>
     public IReadOnlyList<T> Selected
     {
         get => _selected;
@@ -136,16 +135,16 @@ public class ItemList<T> : ObservableObject
 
     private IReadOnlyList<T> _selected = Array.Empty<T>();
 
-    /// <summary>単独選択されている項目。単一選択された項目。</summary>
+    /// <summary>The selected item when exactly one is selected.</summary>
     public T? SelectedItem => _selected.Count == 1 ? _selected[0] : null;
 
-    /// <summary>項目数。件数。</summary>
+    /// <summary>The number of items.</summary>
     public int Count => Items.Count;
 
-    /// <summary>選択状態があるか。選択状態の有無。</summary>
+    /// <summary>Whether any item is selected.</summary>
     public bool HasSelection => _selected.Count > 0;
 
-    /// <summary>項目を置き換える。項目を置き換える。</summary>
+    /// <summary>Replaces the items.</summary>
     public virtual void Reset(IEnumerable<T> items)
     {
         // Old items are unhooked before Clear so they stop raising notifications here.
@@ -168,7 +167,7 @@ public class ItemList<T> : ObservableObject
         OnItemsReset();
     }
 
-    /// <summary>すべて消去する。すべてクリアする。</summary>
+    /// <summary>Removes every item.</summary>
     public void Clear() => Reset(Array.Empty<T>());
 
     protected virtual void OnItemAdded(T item)

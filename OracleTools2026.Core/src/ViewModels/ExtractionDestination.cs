@@ -1,5 +1,5 @@
 /*
- * Lists the targets the DDL extraction can write to: files, the clipboard or an editor tab.
+ * Lists the targets an extraction can write to: files, the clipboard or an editor.
  */
 namespace OracleTools2026.ViewModels;
 
@@ -11,6 +11,6 @@ public enum ExtractionDestination
 
     Clipboard,
 
-    /// <summary>A new tab of the script editor (<see cref="IScriptEditor"/>).</summary>
+    /// <summary>A file opened in the system's editor.</summary>
     Editor,
 }

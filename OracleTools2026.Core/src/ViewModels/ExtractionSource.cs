@@ -1,5 +1,5 @@
 /*
- * Lists where the DDL extraction takes its user names from: the checked rows, the whole grid, or
+ * Lists where an extraction takes its names from: the checked rows, the whole grid, or
  * manual entry.
  */
 namespace OracleTools2026.ViewModels;

@@ -215,7 +215,7 @@ public sealed partial class ExtractUserViewModel : ToolViewModelBase
 
     [RelayCommand]
     private void OpenUserDetails(DatabaseUserItem? item) =>
-        Services.Navigator.Open("DETALHES_USER", item?.Name ?? Users.SelectedItem?.Name);
+        Services.Navigator.Open(ToolCommands.UserDetails, item?.Name ?? Users.SelectedItem?.Name);
 
     [RelayCommand(CanExecute = nameof(IsIdle))]
     private async Task BrowseFolderAsync() => await SelectFolderAsync();

@@ -102,7 +102,7 @@ public sealed partial class LockMonitorViewModel : ToolViewModelBase
     {
         try
         {
-            string? script = await _scripts.LoadAsync(scriptIndex);
+            string script = await _scripts.LoadAsync(scriptIndex);
             if (!string.IsNullOrEmpty(script))
             {
                 Clipboard.SetText(script);

@@ -20,7 +20,7 @@ public sealed partial class SettingsViewModel : ObservableObject
     /// </summary>
     private static readonly HashSet<string> ReadOnlySettings = new(StringComparer.OrdinalIgnoreCase)
     {
-        "ConexoesORACLE", "ConexoesAD", "ConexoesFTPSalvas", "ConexoesSVNSalvas"
+        SettingNames.SavedOracleConnections, SettingNames.SavedDirectoryConnections, "ConexoesFTPSalvas", "ConexoesSVNSalvas"
     };
 
     private readonly IAppSettings _settings;

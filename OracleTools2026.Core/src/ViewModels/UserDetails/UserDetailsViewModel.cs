@@ -507,7 +507,7 @@ public sealed partial class UserDetailsViewModel : ToolViewModelBase, IToolArgum
 
 		if (result.Succeeded)
 		{
-			await OpenInEditorAsync(result.Script!, result.FileName);
+			await OpenInEditorAsync(result.Script, result.FileName);
 		}
 		else
 		{
@@ -544,7 +544,7 @@ public sealed partial class UserDetailsViewModel : ToolViewModelBase, IToolArgum
 
 		if (result.Succeeded)
 		{
-			await OpenInEditorAsync(result.Source!, result.FileName);
+			await OpenInEditorAsync(result.Source, result.FileName);
 		}
 		else
 		{
@@ -680,8 +680,8 @@ public sealed partial class UserDetailsViewModel : ToolViewModelBase, IToolArgum
 		{
 			// Uses the display name, falling back to the description. The result is uppercased, or
 			// replaced by "(sem nome no AD)" when both are empty.
-			var nome = user.DisplayName.Length > 0 ? user.DisplayName : user.Description;
-			report.AppendLine(user.Login + " - " + (nome.Length > 0 ? nome.ToUpperInvariant() : "(sem nome no AD)"));
+			var name = user.DisplayName.Length > 0 ? user.DisplayName : user.Description;
+			report.AppendLine(user.Login + " - " + (name.Length > 0 ? name.ToUpperInvariant() : "(sem nome no AD)"));
 			AppendIfPresent(report, "Descrição", user.Description);
 			AppendIfPresent(report, "E-mail", user.Email);
 			AppendIfPresent(report, "Departamento", user.Department);
