@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using OracleTools2026.Models;
+using OracleTools2026.Presentation;
 
 namespace OracleTools2026;
 
@@ -27,49 +28,49 @@ public static class ToolCatalog
     public static IReadOnlyList<ToolDefinition> Tools { get; } =
     [
         new ToolDefinition(
-            "EXTRACT_DDL_SOURCE",
+            ToolCommands.ExtractDdl,
             "Extrair DDL de objetos",
             "Lista objetos, últimas compilações e inválidos; extrai a DDL e recompila inválidos.",
             ObjectsGroup,
             "\uE943",
             typeof(Views.Tools.ExtractDdlPage)),
         new ToolDefinition(
-            "EXTRACT_DDL_USER",
+            ToolCommands.ExtractUser,
             "Extrair script de usuários",
             "Lista usuários por owner, profile e nome e gera o script de criação com cotas, roles e grants.",
             UsersGroup,
             "\uE77B",
             typeof(Views.Tools.ExtractUserPage)),
         new ToolDefinition(
-            "DETALHES_USER",
+            ToolCommands.UserDetails,
             "Detalhes de um usuário",
             "Propriedades, profile, cotas, privilégios, roles e grants; busca o usuário no Active Directory.",
             UsersGroup,
             "\uE779",
             typeof(Views.Tools.UserDetailsPage)),
         new ToolDefinition(
-            "PROCURA_LOCK_BANCO",
+            ToolCommands.LockMonitor,
             "Procurar lock de banco",
             "Executa periodicamente os scripts de lock e avisa quando encontrar.",
             MonitoringGroup,
             "\uE72E",
             typeof(Views.Tools.LockMonitorPage)),
         new ToolDefinition(
-            "SESSOES",
+            ToolCommands.Sessions,
             "Sessões ativas",
             "Lista as sessões com o nome real dos usuários e permite matá-las.",
             MonitoringGroup,
             "\uE716",
             typeof(Views.Tools.SessionsPage)),
         new ToolDefinition(
-            "JOBS_DE_BANCO",
+            ToolCommands.SchedulerJobs,
             "Jobs de banco",
             "Jobs do DBMS_SCHEDULER: agenda, execuções, falhas e jobs travados.",
             MonitoringGroup,
             "\uE823",
             typeof(Views.Tools.SchedulerJobsPage)),
         new ToolDefinition(
-            "DBLINKS",
+            ToolCommands.DatabaseLinks,
             "DBLINKs",
             "Lista os database links e testa a conectividade.",
             MonitoringGroup,

@@ -33,11 +33,11 @@ public sealed partial class MainWindow
     /// </summary>
     private const string HomeTag = "home";
 
-    private readonly OracleTools2026.Data.IOracleSession _session =
-        App.GetService<OracleTools2026.Data.IOracleSession>();
+    private readonly IOracleSession _session =
+        App.GetService<IOracleSession>();
 
-    private readonly OracleTools2026.UI.WindowService _windows =
-        App.GetService<OracleTools2026.UI.WindowService>();
+    private readonly WindowService _windows =
+        App.GetService<WindowService>();
 
     private readonly ToolHost _host;
 
@@ -74,9 +74,9 @@ public sealed partial class MainWindow
         NavView.Loaded += (_, _) =>
         {
             // SettingsItem is only read after Loaded, so the rename waits for that event.
-            if (NavView.SettingsItem is NavigationViewItem s)
+            if (NavView.SettingsItem is NavigationViewItem settingsItem)
             {
-                s.Content = "Parâmetros";
+                settingsItem.Content = "Parâmetros";
             }
         };
 
@@ -159,7 +159,7 @@ public sealed partial class MainWindow
     private NavigationViewItem? FindMenuItem(string tag)
     {
         // Headers are skipped because only NavigationViewItem is matched, and tags compare
-        // ignoring case, so "AWR" finds the item tagged "awr".
+        // ignoring case, so "sessoes" finds the item tagged "SESSOES".
         return NavView.MenuItems.OfType<NavigationViewItem>()
             .FirstOrDefault(i => tag.Equals(i.Tag as string, StringComparison.OrdinalIgnoreCase));
     }

@@ -26,7 +26,7 @@ public sealed partial class DatabaseLinksPage : ToolPage
         LinksTable.RowContextFlyoutOpening += LinksTable_RowContextFlyoutOpening;
     }
 
-    public new DatabaseLinksViewModel ViewModel { get; }
+    public DatabaseLinksViewModel ViewModel { get; }
 
     public override ToolViewModelBase ToolViewModel => ViewModel;
 

@@ -26,22 +26,20 @@ public sealed partial class ExtractDdlPage : ToolPage
     /// DatabaseObjectItem never match.
     /// </summary>
     public System.Predicate<TableViewConditionalCellStyleContext> IsInvalid { get; } =
-        context => context.DataItem is DatabaseObjectItem b && b.IsInvalid;
+        context => context.DataItem is DatabaseObjectItem item && item.IsInvalid;
     public ExtractDdlPage()
     {
         // The property is get-only, so it can only be assigned here, before the markup's x:Bind
         // expressions that reference it are set up.
         ViewModel = App.GetService<ExtractDdlViewModel>();
-
-
         InitializeComponent();
 
         // ObjectsTable exists only after InitializeComponent, so the table helper and the event
         // hooks must follow it.
-        TableViewHelper.Attach(ObjectsTable, ViewModel.Objects);
+        ObjectsTable.Attach(ViewModel.Objects);
 
         ObjectsTable.RowContextFlyoutOpening += ObjectsTable_RowContextFlyoutOpening;
-        ObjectsTable.CellDoubleTapped += ObjectsTable_CellDoubleTapped; 
+        ObjectsTable.CellDoubleTapped += ObjectsTable_CellDoubleTapped;
     }
 
     /// <summary>Main view model, shares the base <see cref="ToolViewModelBase"/>'s behaviors.</summary>
@@ -69,7 +67,7 @@ public sealed partial class ExtractDdlPage : ToolPage
         }
     }
 
-    private void OwnerBox_QuerySubmitted(Microsoft.UI.Xaml.Controls.AutoSuggestBox sender, Microsoft.UI.Xaml.Controls.AutoSuggestBoxQuerySubmittedEventArgs args)
+    private void OwnerBox_QuerySubmitted(AutoSuggestBox sender, AutoSuggestBoxQuerySubmittedEventArgs args)
     {
         // User pressed Enter with text rather than with a chosen suggestion.
         if (args.ChosenSuggestion is null)
@@ -82,11 +80,11 @@ public sealed partial class ExtractDdlPage : ToolPage
     }
 
     // Owner suggestions filtered by what the user typed so far.
-    private void OwnerBox_TextChanged(Microsoft.UI.Xaml.Controls.AutoSuggestBox sender, Microsoft.UI.Xaml.Controls.AutoSuggestBoxTextChangedEventArgs args)
+    private void OwnerBox_TextChanged(AutoSuggestBox sender, AutoSuggestBoxTextChangedEventArgs args)
     {
         // Only typing refreshes suggestions, so text set by binding or by choosing a suggestion
         // does not reopen the list.
-        if (args.Reason == Microsoft.UI.Xaml.Controls.AutoSuggestionBoxTextChangeReason.UserInput)
+        if (args.Reason == AutoSuggestionBoxTextChangeReason.UserInput)
             ShowOwnerSuggestions(sender.Text);
     }
 
@@ -94,7 +92,7 @@ public sealed partial class ExtractDdlPage : ToolPage
     private void OwnerBox_GotFocus(object sender, RoutedEventArgs e)
         => ShowOwnerSuggestions("");
 
-    private void OwnerBox_SuggestionChosen(Microsoft.UI.Xaml.Controls.AutoSuggestBox sender, Microsoft.UI.Xaml.Controls.AutoSuggestBoxSuggestionChosenEventArgs args)
+    private void OwnerBox_SuggestionChosen(AutoSuggestBox sender, AutoSuggestBoxSuggestionChosenEventArgs args)
     {
         // A selection that is not a string leaves the current owner unchanged.
         ViewModel.Owner = args.SelectedItem as string ?? ViewModel.Owner;
@@ -117,7 +115,7 @@ public sealed partial class ExtractDdlPage : ToolPage
     private void ObjectsTable_CellDoubleTapped(object sender, TableViewCellDoubleTappedEventArgs e)
     {
         // Double-taps on the checkbox column are left to the checkbox itself.
-        if (e.Cell.Column is TableViewTemplateColumn) return;   
+        if (e.Cell.Column is TableViewTemplateColumn) return;
         if (e.Item is DatabaseObjectItem item && ViewModel.IsIdle)
         {
             e.Handled = true;
@@ -140,21 +138,21 @@ public sealed partial class ExtractDdlPage : ToolPage
         var item = ViewModel.Objects.SelectedItem;
         if (item is not null && ViewModel.IsIdle)
         {
-            MenuBuilder.Add(flyout, $"Abrir DDL de {item.QualifiedName} no editor", "\uE8E5",
+            flyout.Add($"Abrir DDL de {item.QualifiedName} no editor", "\uE8E5",
                 () => ViewModel.OpenDdlCommand.Execute(item));
-            MenuBuilder.Add(flyout, $"Copiar DDL de {item.QualifiedName}", "\uE8C8",
+            flyout.Add($"Copiar DDL de {item.QualifiedName}", "\uE8C8",
                 () => ViewModel.CopyDdlCommand.Execute(item));
             if (item.HasError)
-                MenuBuilder.Add(flyout, "Mostrar mensagem de erro", "\uE783",
+                flyout.Add("Mostrar mensagem de erro", "\uE783",
                     () => ViewModel.ShowErrorMessageCommand.Execute(item));
-            MenuBuilder.AddSeparator(flyout);
+            flyout.AddSeparator();
         }
         if (ViewModel.Objects.HasSelection)
-            MenuBuilder.Add(flyout, "Copiar linhas selecionadas", "\uE8C8", () => TableViewHelper.CopySelected(ObjectsTable));
+            flyout.Add("Copiar linhas selecionadas", "\uE8C8", () => ObjectsTable.CopySelected());
         // The copy entries and server info are added even while busy, because they do not depend
         // on the idle check.
-        MenuBuilder.Add(flyout, "Copiar toda a lista", null, () => TableViewHelper.CopyAll(ObjectsTable));
-        MenuBuilder.AddSeparator(flyout);
-        MenuBuilder.Add(flyout, "Informações do banco de dados", "\uE946", () => ViewModel.ShowServerInfoCommand.Execute(null));
+        flyout.Add("Copiar toda a lista", null, () => ObjectsTable.CopyAll());
+        flyout.AddSeparator();
+        flyout.Add("Informações do banco de dados", "\uE946", () => ViewModel.ShowServerInfoCommand.Execute(null));
     }
 }

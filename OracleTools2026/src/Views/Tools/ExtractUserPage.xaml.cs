@@ -6,8 +6,6 @@
  * accounts.
  */
 using System;
-using System.Windows.Input;
-using CommunityToolkit.Mvvm.Input;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Input;
@@ -33,7 +31,7 @@ public sealed partial class ExtractUserPage : ToolPage
         InitializeComponent();
         // UsersTable only exists after InitializeComponent, so attaching the helper and the table
         // events must follow it.
-        TableViewHelper.Attach(UsersTable, ViewModel.Users);
+        UsersTable.Attach(ViewModel.Users);
         UsersTable.RowContextFlyoutOpening += UsersTable_RowContextFlyoutOpening;
         UsersTable.CellDoubleTapped += UsersTable_CellDoubleTapped;
     }
@@ -49,7 +47,7 @@ public sealed partial class ExtractUserPage : ToolPage
         if (e.Key == VirtualKey.Enter)
         {
             e.Handled = true;
-            ((IAsyncRelayCommand)ViewModel.SearchCommand).Execute(null);
+            ViewModel.SearchCommand.Execute(null);
         }
     }
 
@@ -95,25 +93,25 @@ public sealed partial class ExtractUserPage : ToolPage
         var user = ViewModel.Users.SelectedItem;
         if (user is not null)
         {
-            MenuBuilder.Add(flyout, $"Ver script de criação do usuário {user.Name}", "\uE8E5",
+            flyout.Add($"Ver script de criação do usuário {user.Name}", "\uE8E5",
                 () => ViewModel.ViewScriptCommand.Execute(user));
-            MenuBuilder.Add(flyout, $"Copiar script de criação do usuário {user.Name}", "\uE8C8",
+            flyout.Add($"Copiar script de criação do usuário {user.Name}", "\uE8C8",
                 () => ViewModel.CopyScriptCommand.Execute(user));
-            MenuBuilder.Add(flyout, $"Ver permissões do usuário {user.Name}", "\uE8D7",
+            flyout.Add($"Ver permissões do usuário {user.Name}", "\uE8D7",
                 () => ViewModel.OpenUserDetailsCommand.Execute(user));
-            MenuBuilder.AddSeparator(flyout);
+            flyout.AddSeparator();
         }
 
         if (ViewModel.Users.HasSelection)
         {
-            MenuBuilder.Add(flyout, "Copiar linhas selecionadas", "\uE8C8",
-                () => TableViewHelper.CopySelected(UsersTable));
+            flyout.Add("Copiar linhas selecionadas", "\uE8C8",
+                () => UsersTable.CopySelected());
         }
 
         // Always offered, even with nothing selected.
-        MenuBuilder.Add(flyout, "Copiar toda a lista", null, () => TableViewHelper.CopyAll(UsersTable));
-        MenuBuilder.AddSeparator(flyout);
-        MenuBuilder.Add(flyout, "Informações do banco de dados", "\uE946",
+        flyout.Add("Copiar toda a lista", null, () => UsersTable.CopyAll());
+        flyout.AddSeparator();
+        flyout.Add("Informações do banco de dados", "\uE946",
             () => ViewModel.ShowServerInfoCommand.Execute(null));
     }
 

@@ -22,9 +22,9 @@ public sealed partial class LockMonitorPage : ToolPage
         // The view model is assigned before InitializeComponent so the XAML's x:Bind paths find it
         // non-null.
         ViewModel = App.GetService<LockMonitorViewModel>();
-        this.InitializeComponent();
+        InitializeComponent();
 
-        TableViewHelper.Attach(LocksTable, ViewModel.Rows);
+        LocksTable.Attach(ViewModel.Rows);
         LocksTable.RowContextFlyoutOpening += LocksTable_RowContextFlyoutOpening;
         ViewModel.PropertyChanged += ViewModel_PropertyChanged;
     }
@@ -57,8 +57,8 @@ public sealed partial class LockMonitorPage : ToolPage
     /// <summary>
     /// The argument picks the script by index: 0 for the first, 1 for the second.
     /// </summary>
-    private void CopyScript1_Click(object sender, Microsoft.UI.Xaml.RoutedEventArgs e) => ViewModel.CopyScriptCommand.Execute(0);
-    private void CopyScript2_Click(object sender, Microsoft.UI.Xaml.RoutedEventArgs e) => ViewModel.CopyScriptCommand.Execute(1);
+    private void CopyScript1_Click(object sender, RoutedEventArgs e) => ViewModel.CopyScriptCommand.Execute(0);
+    private void CopyScript2_Click(object sender, RoutedEventArgs e) => ViewModel.CopyScriptCommand.Execute(1);
 
     private void LocksTable_RowContextFlyoutOpening(object? sender, TableViewRowContextFlyoutEventArgs e)
     {
@@ -72,10 +72,10 @@ public sealed partial class LockMonitorPage : ToolPage
         menu.Items.Clear();
         if (ViewModel.Rows.HasSelection)
         {
-            MenuBuilder.Add(menu, "Copiar linhas selecionadas", "\uE8C8", () => TableViewHelper.CopySelected(LocksTable));
+            menu.Add("Copiar linhas selecionadas", "\uE8C8", () => LocksTable.CopySelected());
         }
-        MenuBuilder.Add(menu, "Copiar toda a lista", null, () => TableViewHelper.CopyAll(LocksTable));
-        MenuBuilder.AddSeparator(menu);
-        MenuBuilder.Add(menu, "Informações do banco de dados", "\uE946", () => ViewModel.ShowServerInfoCommand.Execute(null));
+        menu.Add("Copiar toda a lista", null, () => LocksTable.CopyAll());
+        menu.AddSeparator();
+        menu.Add("Informações do banco de dados", "\uE946", () => ViewModel.ShowServerInfoCommand.Execute(null));
     }
 }

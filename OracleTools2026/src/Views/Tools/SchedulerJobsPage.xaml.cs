@@ -6,6 +6,8 @@
  */
 using Microsoft.UI.Xaml.Controls;
 using OracleTools2026.Models;
+using OracleTools2026.UI;
+using OracleTools2026.ViewModels;
 using OracleTools2026.ViewModels.SchedulerJobs;
 using WinUI.TableView;
 
@@ -23,14 +25,14 @@ public sealed partial class SchedulerJobsPage : ToolPage
         ViewModel = App.GetService<SchedulerJobsViewModel>();
         InitializeComponent();
         // JobsTable exists only after InitializeComponent, so attaching must come after it.
-        UI.TableViewHelper.Attach(JobsTable, ViewModel.Jobs);
+        JobsTable.Attach(ViewModel.Jobs);
         JobsTable.RowContextFlyoutOpening += JobsTable_RowContextFlyoutOpening;
         JobsTable.CellDoubleTapped += JobsTable_CellDoubleTapped;
     }
 
     public SchedulerJobsViewModel ViewModel { get; }
 
-    public override ViewModels.ToolViewModelBase ToolViewModel => ViewModel;
+    public override ToolViewModelBase ToolViewModel => ViewModel;
 
     /// <summary>
     /// Destaque dos jobs desabilitados.
@@ -93,19 +95,19 @@ public sealed partial class SchedulerJobsPage : ToolPage
         var job = ViewModel.Jobs.SelectedItem;
         if (job is not null)
         {
-            UI.MenuBuilder.Add(flyout, $"Abrir ação de {job.Job.QualifiedName} no editor", "\uE8E5", () => ViewModel.OpenActionCommand.Execute(job));
-            UI.MenuBuilder.Add(flyout, $"Copiar ação de {job.Job.QualifiedName}", "\uE8C8", () => ViewModel.CopyActionCommand.Execute(job));
-            UI.MenuBuilder.AddSeparator(flyout);
+            flyout.Add($"Abrir ação de {job.Job.QualifiedName} no editor", "\uE8E5", () => ViewModel.OpenActionCommand.Execute(job));
+            flyout.Add($"Copiar ação de {job.Job.QualifiedName}", "\uE8C8", () => ViewModel.CopyActionCommand.Execute(job));
+            flyout.AddSeparator();
         }
 
         if (ViewModel.Jobs.HasSelection)
         {
-            UI.MenuBuilder.Add(flyout, "Copiar linhas selecionadas", "\uE8C8", () => UI.TableViewHelper.CopySelected(JobsTable));
+            flyout.Add("Copiar linhas selecionadas", "\uE8C8", () => JobsTable.CopySelected());
         }
 
         // Copying the whole list is always offered, with no icon.
-        UI.MenuBuilder.Add(flyout, "Copiar toda a lista", null, () => UI.TableViewHelper.CopyAll(JobsTable));
-        UI.MenuBuilder.AddSeparator(flyout);
-        UI.MenuBuilder.Add(flyout, "Informações do banco de dados", "\uE946", () => ViewModel.ShowServerInfoCommand.Execute(null));
+        flyout.Add("Copiar toda a lista", null, () => JobsTable.CopyAll());
+        flyout.AddSeparator();
+        flyout.Add("Informações do banco de dados", "\uE946", () => ViewModel.ShowServerInfoCommand.Execute(null));
     }
 }

@@ -1,12 +1,13 @@
+using OracleTools2026.UI;
 using OracleTools2026.ViewModels;
 using OracleTools2026.ViewModels.Sessions;
 using WinUI.TableView;
 
 namespace OracleTools2026.Views.Tools
 {
-    public sealed partial class SessionsPage : global::OracleTools2026.Views.Tools.ToolPage
+    public sealed partial class SessionsPage : ToolPage
     {
-        public global::System.Predicate<global::WinUI.TableView.TableViewConditionalCellStyleContext> IsDifferentPerson { get; } = (context) =>
+        public System.Predicate<TableViewConditionalCellStyleContext> IsDifferentPerson { get; } = (context) =>
         {
             if (context.DataItem is SessionItem item)
             {
@@ -18,10 +19,8 @@ namespace OracleTools2026.Views.Tools
         public SessionsPage()
         {
             ViewModel = App.GetService<SessionsViewModel>();
-
-
-            this.InitializeComponent();
-            UI.TableViewHelper.Attach(SessionsTable, ViewModel.Sessions);
+            InitializeComponent();
+            SessionsTable.Attach(ViewModel.Sessions);
             SessionsTable.RowContextFlyoutOpening += SessionsTable_RowContextFlyoutOpening;
         }
 
@@ -53,28 +52,28 @@ namespace OracleTools2026.Views.Tools
                 var label = targets.Count == 1
                     ? "Matar a sessão selecionada"
                     : $"Matar as {targets.Count} sessões selecionadas";
-                UI.MenuBuilder.Add(menu, label, "\uE74D", () =>
+                menu.Add(label, "\uE74D", () =>
                 {
                     ViewModel.KillCommand.Execute(null);
                 });
-                UI.MenuBuilder.AddSeparator(menu);
+                menu.AddSeparator();
             }
 
             if (ViewModel.Sessions.HasSelection)
             {
-                UI.MenuBuilder.Add(menu, "Copiar linhas selecionadas", "\uE8C8", () =>
+                menu.Add("Copiar linhas selecionadas", "\uE8C8", () =>
                 {
-                    UI.TableViewHelper.CopySelected(SessionsTable);
+                    SessionsTable.CopySelected();
                 });
             }
 
-            UI.MenuBuilder.Add(menu, "Copiar toda a lista", null, () =>
+            menu.Add("Copiar toda a lista", null, () =>
             {
-                UI.TableViewHelper.CopyAll(SessionsTable);
+                SessionsTable.CopyAll();
             });
 
-            UI.MenuBuilder.AddSeparator(menu);
-            UI.MenuBuilder.Add(menu, "Informações do banco de dados", "\uE946", () =>
+            menu.AddSeparator();
+            menu.Add("Informações do banco de dados", "\uE946", () =>
             {
                 ViewModel.ShowServerInfoCommand.Execute(null);
             });

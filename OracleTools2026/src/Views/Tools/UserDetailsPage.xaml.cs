@@ -100,7 +100,7 @@ public sealed partial class UserDetailsPage : ToolPage
         if (ViewModel.IsBusy)
         {
             // A disabled item with an empty action explains why no actions are offered.
-            MenuBuilder.Add(flyout, "Aguarde o fim da operação em andamento", null, () => { }).IsEnabled = false;
+            flyout.Add("Aguarde o fim da operação em andamento", null, () => { }).IsEnabled = false;
             return;
         }
 
@@ -115,25 +115,25 @@ public sealed partial class UserDetailsPage : ToolPage
             {
                 // The action captures node, so it acts on the clicked node even if the selection
                 // changes before it is chosen.
-                MenuBuilder.Add(flyout, $"Abrir DDL de {node.Grant!.QualifiedName} no editor",
+                flyout.Add($"Abrir DDL de {node.Grant!.QualifiedName} no editor",
                     "\uE943",
                     () => ViewModel.OpenObjectDdlCommand.Execute(node));
-                MenuBuilder.AddSeparator(flyout);
+                flyout.AddSeparator();
             }
 
-            MenuBuilder.Add(flyout, "Copiar texto", "\uE8C8",
+            flyout.Add("Copiar texto", "\uE8C8",
                 () => ViewModel.CopyNodeTextCommand.Execute(node));
         }
 
         // Whole-tree actions, offered once there is a tree to act on.
         if (ViewModel.RootNode is not null)
         {
-            MenuBuilder.AddSeparator(flyout);
-            MenuBuilder.Add(flyout, "Expandir tudo", "\uE8A9",
+            flyout.AddSeparator();
+            flyout.Add("Expandir tudo", "\uE8A9",
                 () => ViewModel.ExpandAllCommand.Execute(null));
-            MenuBuilder.Add(flyout, "Gerar relatório", "\uE9F9",
+            flyout.Add("Gerar relatório", "\uE9F9",
                 () => ViewModel.GenerateReportCommand.Execute(null));
-            MenuBuilder.Add(flyout, "Extrair script do usuário", "\uE8E5",
+            flyout.Add("Extrair script do usuário", "\uE8E5",
                 () => ViewModel.ExtractUserScriptCommand.Execute(null));
         }
     }
